@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class StoneBigAnim : MonoBehaviour {
+
+public 	void AnimFinished()
+{
+		// Must be a direct child of the StoneBig object.
+		StoneBig owner =  base.gameObject.transform.parent.gameObject.GetComponent<StoneBig>();
+		owner.DropFinished();
+}
+}
