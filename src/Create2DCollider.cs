@@ -582,3 +582,9 @@ public class Create2DCollider : MonoBehaviour
         return newArray;
     }
 }
+
+public enum ColliderType
+{
+    PolygonCollider,
+    EdgeCollider
+}

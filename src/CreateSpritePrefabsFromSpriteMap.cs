@@ -228,3 +228,9 @@ public class CreateSpritePrefabsFromSpriteMap : MonoBehaviour {
 		}
 		#endregion	
 }
+
+public enum WhatToDo
+{
+	CreateSprites,
+	CreatePrefabs
+}

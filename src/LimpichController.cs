@@ -925,7 +925,7 @@ public class LimpichController : MonoBehaviour
 			this._rigidbody.isKinematic = true;
 			deadType = "IsDeadSnowball";
 		}
-		if (indeecType == Indeec.IndeecType.OpashayaBabka || indeecType == Indeec.IndeecType.Negr) {
+		if (indeecType == Indeec.IndeecType.Indeec || indeecType == Indeec.IndeecType.Negr) {
 			this._rigidbody.isKinematic = true;
 			deadType = "IsDeadPrisoska";
 		}
@@ -937,7 +937,7 @@ public class LimpichController : MonoBehaviour
         _rigidbody.isKinematic = true;
         this.renderer.enabled = false;
         _limpDeadAnimation.SetActive(true);
-        if((int)(trapType) == (int)(Trap.TrapType.TRAP_0))
+        if((int)(trapType) == (int)(Trap.TrapType.TRAP_TRAP))
         {
             _limpDeadAnimation.GetComponent<Animator>().SetBool("IsDrop", true);
         }

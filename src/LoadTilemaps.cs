@@ -648,3 +648,44 @@ public class MapInfo
 		}
 	}
 }
+
+/// <summary>
+/// One tileset of a map file: its name, first gid, tile and image sizes, image path without the
+/// extension, and for the Ground tileset each tile's collider type (0 means no collider).
+/// </summary>
+public struct TileMapStruct
+{
+	public string nameLeyer;
+	public int firstGidNumber;
+	public int spriteWidth;
+	public int spriteHeight;
+	public int tileMapWidth;
+	public int tileMapHeight;
+	public string sourcePath;
+	public Dictionary<int, int> gType;
+}
+
+/// <summary>
+/// One tile layer of a map file: its name, size in cells and the gid of every cell, row by row.
+/// </summary>
+public struct MapLayerStruct
+{
+	public string name;
+	public int width;
+	public int height;
+	public int[] gids;
+}
+
+/// <summary>
+/// The level's properties from the map file: walkers, time limit in minutes and skill counts, each
+/// with its minimum.
+/// </summary>
+public struct BaseLevelProperty
+{
+	public int limpichInLevel;
+	public int limpichInLevelMin;
+	public int time;
+	public int timeMin;
+	public int[] properties;
+	public int[] propertiesMin;
+}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Squirrel;
+using static Squirrel;
 
 /// <summary>
 /// Falling hazard; its type picks the sprite, the hero's death kind and whether it breaks or is
@@ -110,7 +110,7 @@ public class Shishka : MonoBehaviour
 			}
 
             //ANIMATION FOR BELKA
-            if (_shishkaType == BelkaType.Belka)
+            if (_shishkaType == BelkaType.Shiska)
             {
                 puppy.deadType = "IsDeadBelka";
             }

@@ -25,3 +25,8 @@ public class TimeScaleManager : MonoBehaviour {
  
   }
 }
+
+public enum TimeState {
+  Normar,
+  Pause
+}
