@@ -201,12 +201,12 @@ public class GUI_window_settings : MonoBehaviour
 				if (Input_name.value != null) {
 						tmp = Input_name.value;
 				}
-				if (string.IsNullOrEmpty (tmp)) {
-						tmp = "Player Name";
-				}
-				
 				if (tmp.Length > 9) {
 						tmp = tmp.Substring (0, 9);
+				}
+				
+				if (string.IsNullOrEmpty (tmp)) {
+						tmp = "Player Name";
 				}
 				PlayerPrefs.SetString ("name", tmp);
 		}

@@ -65,6 +65,7 @@ namespace UnityEngine
 				rb.velocity = v;
 				Move(rb, Mul(v, dt));
 			}
+			foreach (Collider2D c in live) c.Refresh();
 			foreach (Rigidbody2D rb in moving)
 				if (Moving(rb)) Resolve(rb, live);
 			Triggers(live);
@@ -75,17 +76,15 @@ namespace UnityEngine
 		{
 			foreach (Collider2D c in live)
 			{
-				if (c.body != rb || c.isTrigger || c.destroyed) continue;
+				if (c.body != rb || c.isTrigger) continue;
 				for (int iteration = 0; iteration < 8; iteration++)
 				{
-					c.Refresh();
 					Collider2D worst = null;
 					Vector2 push = Vector2.zero;
 					float depth = Slop;
 					foreach (Collider2D o in live)
 					{
-						if (o.isTrigger || o.body == rb || o.go.layer == c.go.layer || o.destroyed) continue;
-						o.Refresh();
+						if (o.isTrigger || o.body == rb || o.go.layer == c.go.layer) continue;
 						if (c.minX > o.maxX || c.maxX < o.minX || c.minY > o.maxY || c.maxY < o.minY) continue;
 						Vector2 p = Push(c, o, rb.velocity);
 						float l = p.magnitude;
@@ -93,6 +92,8 @@ namespace UnityEngine
 					}
 					if (worst == null) break;
 					Apply(rb, worst.body, push, depth);
+					foreach (Collider2D m in live)
+						if (m.body == rb || (m.body == worst.body && m.body != null)) m.Refresh();
 				}
 			}
 		}
@@ -199,11 +200,9 @@ namespace UnityEngine
 			foreach (Collider2D t in live)
 			{
 				if (!t.isTrigger) continue;
-				t.Refresh();
 				foreach (Collider2D o in live)
 				{
 					if (o == t || (o.isTrigger && o.id < t.id) || (t.body == null && o.body == null)) continue;
-					o.Refresh();
 					if (t.minX > o.maxX || t.maxX < o.minX || t.minY > o.maxY || t.maxY < o.minY) continue;
 					if (t.go.transform.root == o.go.transform.root || !Touch(t, o)) continue;
 					Collider2D a = t.id < o.id ? t : o, b = a == t ? o : t;
