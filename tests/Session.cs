@@ -66,6 +66,7 @@ public class Session
 	public void StartLevel(int n)
 	{
 		if (Find("settings") != null) Do("click Settings_back");
+		if (n > 1) GameDataManager.Instance.UnlockAllLevels();
 		Do("click Button_start", "click Level_Button_0" + n, "wait 0.1");
 		Assert.Equal(1, Application.loadedLevel);
 	}
