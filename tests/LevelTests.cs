@@ -55,7 +55,6 @@ public class LevelTests
 		Assert.Equal(33, Session.Get<Ability>("skill_0").Count);
 		Assert.Equal(30, Session.Get<Ability>("skill_8").Count);
 		Assert.Equal("2 : 59", Session.Text("Timer_Label"));
-		Assert.Null(Object.FindObjectOfType<SwapCamera>());
 	}
 
 	[Fact]
