@@ -254,4 +254,113 @@ public class LevelTests
 		Assert.Single(EngineHost.SceneObjects, o => o.GetComponent<Door>() != null);
 		s.WaitFor("Limpich_0");
 	}
+
+	static GameObject ArrowOn(GameObject target)
+	{
+		foreach (Transform holder in target.transform)
+			if (holder.Find("tutorial_arrow2(Clone)") != null) return holder.gameObject;
+		return null;
+	}
+
+	[Fact]
+	public void TutorialPointsAtAWalkerThenTheSkillAndKeepsItsProgress()
+	{
+		Session s = new Session();
+		s.StartLevel(1);
+		LimpichController w = s.WaitFor("Limpich_0");
+		s.Do("wait 0.1");
+		Assert.NotNull(ArrowOn(w.gameObject));
+		s.Do("tap Limpich_0", "wait 0.1");
+		Assert.NotNull(ArrowOn(Session.Find("skill_0")));
+		Assert.Null(ArrowOn(w.gameObject));
+		s.Do("click skill_0", "wait 0.1");
+		Assert.Null(ArrowOn(Session.Find("skill_0")));
+		Assert.Equal(1, PlayerPrefs.GetInt("T_0_0"));
+
+		PlayerPrefs.SetInt("T_0_0", 4);
+		s.Relaunch();
+		Assert.Equal(4, PlayerPrefs.GetInt("T_0_0"));
+		s.StartLevel(1);
+		w = s.WaitFor("Limpich_0");
+		s.Do("wait 0.1");
+		Assert.Null(ArrowOn(w.gameObject));
+	}
+
+	[Fact]
+	public void SecondTutorialWaitsForTheBlockerSkillFirst()
+	{
+		Session s = new Session();
+		s.StartLevel(2);
+		s.Do("wait 0.1");
+		Assert.NotNull(ArrowOn(Session.Find("skill_1")));
+		s.Do("click skill_1", "wait 0.1");
+		Assert.Null(ArrowOn(Session.Find("skill_1")));
+		LimpichController w = s.WaitFor("Limpich_0");
+		s.Do("wait 0.1");
+		Assert.NotNull(ArrowOn(w.gameObject));
+	}
+
+	[Fact]
+	public void CameraDragsAndFlingsWithinTheMapAndFollowsTheScreen()
+	{
+		Session s = new Session();
+		s.StartLevel(3);
+		Transform cam = Camera.main.transform;
+		Assert.Equal(4.8f, cam.position.x, 2);
+		s.Do("drag 10 -3 8 -3");
+		float x = cam.position.x;
+		Assert.True(x > 6f && x < 9.92f);
+		Assert.Equal(-2.88f, cam.position.y, 2);
+		s.Do("drag 2 -3 12 -3", "wait 1");
+		Assert.Equal(4.8f, cam.position.x, 2);
+		s.Do("drag 12 -1 2 -5", "wait 1");
+		Assert.Equal(9.92f, cam.position.x, 2);
+		Assert.Equal(-2.88f, cam.position.y, 2);
+
+		EngineHost.SetScreen(3072, 1200, 320);
+		s.Do("wait 0.1");
+		Assert.Equal(2f, Camera.main.orthographicSize, 3);
+		int frame = Engine.frame;
+		Assert.Equal(frame, Camera.main.lastImage.frame);
+	}
+
+	[Fact]
+	public void CameraMovesRightWhenTheSpawnerIsOffScreen()
+	{
+		Session s = new Session();
+		s.StartLevel(3);
+		Spawner.Instance.transform.position = new Vector3(14, -1, 0);
+		Camera.main.gameObject.AddComponent<RepositionCamera>();
+		s.Do("wait 0.1");
+		Assert.Equal(14f - 9.92f + 4.8f + 0.32f, Camera.main.transform.position.x, 2);
+	}
+
+	[Fact]
+	public void LevelMusicAndZoneEffectsAreSilentWhenSoundIsOff()
+	{
+		Session s = new Session();
+		s.StartLevel(1);
+		Assert.Contains("musicLevel0", EngineHost.SoundsPlayed);
+		LimpSoundController sound = Session.Get<LimpSoundController>("LSoundManager");
+		EngineHost.SoundsPlayed.Clear();
+		sound.playSfx(LimpSoundController.SFX_SOUND.SFX_BELKA_SHOOT);
+		LoadTilemaps.Instance.zoneNum = 1;
+		sound.playSfx(LimpSoundController.SFX_SOUND.SFX_BELKA_SHOOT);
+		LoadTilemaps.Instance.zoneNum = 2;
+		sound.playSfx(LimpSoundController.SFX_SOUND.SFX_BELKA_SHOOT);
+		Assert.Equal(new[] { "sfxShishkaShoot", "sfxIcecleShoot" }, EngineHost.SoundsPlayed);
+		PlayerPrefs.SetInt("sound", 0);
+		sound.playSfx(LimpSoundController.SFX_SOUND.SFX_SPAWN);
+		Assert.Equal(2, EngineHost.SoundsPlayed.Count);
+	}
+
+	[Fact]
+	public void BuildInfoShowsFrameRateTriesAndLevel()
+	{
+		Session s = new Session();
+		s.StartLevel(1);
+		s.Do("wait 0.6");
+		Assert.Equal("host  60.00 FPS, TC: 0, LS: 0, L: 1", Session.Text("BuildInfo"));
+		Assert.Equal(Color.green.g, Session.Get<UILabel>("BuildInfo").color.g);
+	}
 }
