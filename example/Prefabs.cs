@@ -222,10 +222,11 @@ namespace GameHost
 			shooter.AddComponent<Animator>();
 			Child(shooter, "InstancePoint", -0.3f, -0.15f);
 			shooter.AddComponent<Indeec>().ineecType = type;
-			Event(shooter, "IsIdle", 0.5f, "Attack");
-			EngineHost.AddAnimationEvent(shooter.GetComponent<Animator>(), "IsIdle", false, 0.5f, "Attack");
-			EngineHost.AddAnimationEvent(shooter.GetComponent<Animator>(), "IsIdle", false, 0.8f, "PlaySoundOut");
-			EngineHost.AddAnimationEvent(shooter.GetComponent<Animator>(), "IsIdle", false, 1f, "SetIdle");
+			Animator animator = shooter.GetComponent<Animator>();
+			animator.SetBool("IsIdle", true);
+			EngineHost.AddAnimationEvent(animator, "IsIdle", false, 0.5f, "Attack");
+			EngineHost.AddAnimationEvent(animator, "IsIdle", false, 0.8f, "PlaySoundOut");
+			EngineHost.AddAnimationEvent(animator, "IsIdle", false, 1f, "SetIdle");
 			return shooter;
 		}
 

@@ -114,7 +114,7 @@ namespace UnityEngine
 		class Pending { internal Animator animator; internal AnimationEventInfo info; internal float at; }
 
 		static readonly List<Pending> pending = new List<Pending>();
-		readonly Dictionary<string, bool> parameters = new Dictionary<string, bool>();
+		Dictionary<string, bool> parameters = new Dictionary<string, bool>();
 		internal List<AnimationEventInfo> events = new List<AnimationEventInfo>();
 		internal string state;
 
