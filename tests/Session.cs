@@ -31,8 +31,7 @@ public class Session
 	{
 		DataDir = dataDir ?? Directory.CreateTempSubdirectory("game-data").FullName;
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-		if (Directory.GetCurrentDirectory() != Root && !File.Exists("Assets/Resources/Levels/level1.xml"))
-			Directory.SetCurrentDirectory(Root);
+		Directory.SetCurrentDirectory(Root);
 		IABController.levelsPaid = IABController.advPaid = false;
 		Relaunch();
 	}
