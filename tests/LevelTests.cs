@@ -203,7 +203,9 @@ public class LevelTests
 		Timer.Instance.SetTime(0, 12);
 		s.Do("wait 1.05");
 		Assert.Equal("0 : 11", Session.Text("Timer_Label"));
-		s.Do("wait 11.5");
+		s.Do("click Button_pause", "wait 2");
+		Assert.Equal("0 : 11", Session.Text("Timer_Label"));
+		s.Do("click Button_pause", "wait 11.5");
 		Assert.Equal("0 : 00", Session.Text("Timer_Label"));
 		Assert.NotNull(Session.Find("Win_Form"));
 		Assert.Contains("sfxLOOS", EngineHost.SoundsPlayed);
