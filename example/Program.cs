@@ -81,6 +81,8 @@ namespace GameHost
 			switch (w[0])
 			{
 				case "click":
+					// A click reaches the UI during a frame, after the scripts of a scene just loaded have started.
+					Frames(1);
 					if (!UICamera.Click(Named(w[1]))) EngineHost.Output("Click refused: " + w[1]);
 					Frames(1);
 					break;

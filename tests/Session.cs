@@ -39,6 +39,8 @@ public class Session
 	/// <summary>A new launch of the game on the same saved data.</summary>
 	public void Relaunch()
 	{
+		// A new process starts the game's static counters afresh.
+		GroupController.ActiveGroups = 0;
 		EngineHost.Output = Log.Add;
 		Game.Boot();
 	}
