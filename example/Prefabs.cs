@@ -14,7 +14,7 @@ namespace GameHost
 		{
 			EngineHost.RegisterPrefab("Prefabs/Humanoid/Limpich", Walker);
 			foreach (string shot in new[] { "Prisoska", "SnowBall", "LightBall" })
-				EngineHost.RegisterPrefab("Prefabs/Objects/" + shot, Shot);
+				EngineHost.RegisterPrefab("Prefabs/Objects/" + shot, () => Projectile<Prisoska>("Shot", 0f));
 			EngineHost.RegisterPrefab("Prefabs/Objects/stepObject", Step);
 			EngineHost.RegisterPrefab("Prefabs/Objects/BigStoneObject", BigStone);
 			EngineHost.RegisterPrefab("Prefabs/Objects/StoneItem", SmallStone);
@@ -164,16 +164,16 @@ namespace GameHost
 			return walker;
 		}
 
-		/// <summary>Suction cup, snowball or light ball: flies level and hits what it touches.</summary>
-		static GameObject Shot()
+		/// <summary>A small falling or flying trigger: a shooter's shot, or a squirrel's drop.</summary>
+		static GameObject Projectile<T>(string name, float gravityScale) where T : Component
 		{
-			GameObject shot = Sprite("Shot");
-			shot.AddComponent<Rigidbody2D>().gravityScale = 0;
-			CircleCollider2D circle = shot.AddComponent<CircleCollider2D>();
+			GameObject projectile = Sprite(name);
+			projectile.AddComponent<Rigidbody2D>().gravityScale = gravityScale;
+			CircleCollider2D circle = projectile.AddComponent<CircleCollider2D>();
 			circle.radius = 0.08f;
 			circle.isTrigger = true;
-			shot.AddComponent<Prisoska>();
-			return shot;
+			projectile.AddComponent<T>();
+			return projectile;
 		}
 
 		static GameObject Step()
@@ -264,13 +264,8 @@ namespace GameHost
 		/// <summary>Cone, icicle, electrode or lightning dropped by a squirrel.</summary>
 		static GameObject Drop()
 		{
-			GameObject drop = Sprite("Shishka");
+			GameObject drop = Projectile<Shishka>("Shishka", 1f);
 			drop.AddComponent<Animator>();
-			drop.AddComponent<Rigidbody2D>();
-			CircleCollider2D circle = drop.AddComponent<CircleCollider2D>();
-			circle.radius = 0.08f;
-			circle.isTrigger = true;
-			drop.AddComponent<Shishka>();
 			Event(drop, "IsBroken", 0.5f, "DestroyShishka");
 			return drop;
 		}
