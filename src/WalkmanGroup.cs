@@ -47,6 +47,7 @@ public class WalkmanGroup : MonoBehaviour
 				if(2<Random.Range(1,4)){
 					Walkmans[i].gameObject.SetActive(false);
 				}else{
+						Walkmans[i].gameObject.SetActive(true);
 						StartCoroutine (EnableAnim (Random.Range (0, 0.4f), Walkmans [i]));
 				}
 				}

@@ -166,6 +166,10 @@ public class MenuTests
 		float x = group.transform.position.x;
 		s.Do("wait 2");
 		Assert.True(group.transform.position.x > x + 0.5f);
+		// A walker hidden at one start of its group walks again at a later start.
+		GameObject[] others = Session.Get<GroupController>("Groups").WalkmanGroups.SelectMany(g => g.Walkmans.Skip(1)).Select(w => w.gameObject).ToArray();
+		bool[] hidden = new bool[others.Length];
+		s.WaitUntil(() => Enumerable.Range(0, others.Length).Any(i => (hidden[i] |= !others[i].activeSelf) && others[i].activeInHierarchy), 600);
 
 		Particle_manager particles = Session.Get<Particle_manager>("Particle_manager");
 		s.Do("drag 0 0 1 1");
