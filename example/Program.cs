@@ -91,8 +91,9 @@ namespace GameHost
 					Frames(1);
 					break;
 				case "tap":
-					if (w.Length == 2) { Vector3 p = Named(w[1]).transform.position; Tap(p.x, p.y); }
-					else Tap(F(w[1]), F(w[2]));
+					float x, y;
+					if (w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) Tap(x, y);
+					else { Vector3 p = Named(Rest(w)).transform.position; Tap(p.x, p.y); }
 					break;
 				case "drag": Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
 				case "key":
@@ -119,7 +120,7 @@ namespace GameHost
 					Frames(1);
 					break;
 				case "show":
-					EngineHost.Output(w.Length > 1 ? Describe(Named(w[1])) : Describe());
+					EngineHost.Output(w.Length > 1 ? Describe(Named(Rest(w))) : Describe());
 					break;
 				case "quit":
 					Application.Quit();
@@ -130,6 +131,8 @@ namespace GameHost
 			}
 			return !EngineHost.QuitRequested;
 		}
+
+		static string Rest(string[] w) { return string.Join(" ", w.Skip(1)); }
 
 		static Type FindType(string name)
 		{
@@ -161,6 +164,8 @@ namespace GameHost
 			lines.Add("Windows: " + string.Join(", ", windows));
 			foreach (GameObject o in EngineHost.SceneObjects.Where(o => o.activeInHierarchy && o.GetComponent<UILabel>() != null))
 				lines.Add("Label " + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + ": " + o.GetComponent<UILabel>().text);
+			foreach (GameObject o in EngineHost.SceneObjects.Where(o => o.activeInHierarchy && o.GetComponent<TextMesh>() != null))
+				lines.Add("Label " + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + ": " + o.GetComponent<TextMesh>().text);
 			foreach (GameObject o in EngineHost.SceneObjects.Where(o => o.GetComponent<LimpichController>() != null))
 			{
 				LimpichController l = o.GetComponent<LimpichController>();
@@ -178,6 +183,10 @@ namespace GameHost
 				lines.Add("  " + c.GetType().Name);
 				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 					lines.Add("    " + f.Name + " = " + f.GetValue(c));
+				// Own properties of the component and its stand-in bases, not the engine's Object and Component members.
+				foreach (PropertyInfo p in c.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+					if (p.CanRead && p.GetIndexParameters().Length == 0 && !p.DeclaringType.IsAssignableFrom(typeof(MonoBehaviour)))
+						lines.Add("    " + p.Name + " = " + p.GetValue(c));
 			}
 			foreach (Transform child in go.transform) lines.Add("  child " + child.name);
 			return string.Join(Environment.NewLine, lines);

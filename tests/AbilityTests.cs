@@ -93,6 +93,20 @@ public class AbilityTests
 	}
 
 	[Fact]
+	public void ShowPrintsALockedLevelButtonAndTheBombCountdown()
+	{
+		Session s = new Session();
+		s.Do("click Settings_back", "click Button_start", "show Level_Button_02");
+		Assert.Contains("isEnabled = False", s.Log.Last());
+		s.Do("click Level_Button_01");
+		s.WaitFor("Limpich_0");
+		s.Do("wait 1");
+		Give(s, "Limpich_0", "skill_5");
+		s.Do("wait 0.1", "show");
+		Assert.Contains("Label Limpich_0/bombLabel: 5", s.Log.Last());
+	}
+
+	[Fact]
 	public void BuildLaysUpToEightStepsClimbsAndTurns()
 	{
 		Session s = new Session();
