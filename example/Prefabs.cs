@@ -120,8 +120,8 @@ namespace GameHost
 		}
 
 		/// <summary>
-		/// The walker: a circle body resting on its feet, probes around it, and tap and tag boxes
-		/// above the feet, narrower than the body.
+		/// The walker, its pivot at its feet: a circle body standing on them, probes around it, and
+		/// tap and tag boxes above the feet, narrower than the body.
 		/// </summary>
 		static GameObject Walker()
 		{
@@ -129,36 +129,38 @@ namespace GameHost
 			walker.tag = "Limpich";
 			walker.AddComponent<Animator>();
 			walker.AddComponent<Rigidbody2D>();
-			walker.AddComponent<CircleCollider2D>().radius = 0.15f;
+			CircleCollider2D body = walker.AddComponent<CircleCollider2D>();
+			body.radius = 0.15f;
+			body.center = new Vector2(0, 0.15f);
 			LimpichController controller = walker.AddComponent<LimpichController>();
 			controller.digRadiusInPixels = new Vector2(26, 26);
 			controller.pikRadiusInPixels = new Vector2(30, 20);
 			controller.groundCheckRadius = 0.05f;
-			Child(walker, "groundCheck", 0, -0.15f);
-			Child(walker, "nextGroundCheck", 0, -0.4f);
-			Child(walker, "frontCheck", 0.2f, 0.05f);
-			Child(walker, "nextFrontCheck", 0.3f, 0.05f);
-			GameObject wall = Child(walker, "WallCollider", 0, 0.06f);
+			Child(walker, "groundCheck", 0, 0);
+			Child(walker, "nextGroundCheck", 0, -0.25f);
+			Child(walker, "frontCheck", 0.2f, 0.2f);
+			Child(walker, "nextFrontCheck", 0.3f, 0.2f);
+			GameObject wall = Child(walker, "WallCollider", 0, 0.21f);
 			Box<BoxCollider2D>(wall, 0.02f, 0.42f, false);
 			wall.SetActive(false);
-			Child(walker, "selectSprite", 0, 0).AddComponent<SpriteRenderer>();
+			Child(walker, "selectSprite", 0, 0.15f).AddComponent<SpriteRenderer>();
 			walker.transform.Find("selectSprite").gameObject.SetActive(false);
-			Child(walker, "LimpMarkerSprite", 0, 0.4f).AddComponent<SpriteRenderer>();
+			Child(walker, "LimpMarkerSprite", 0, 0.55f).AddComponent<SpriteRenderer>();
 			walker.transform.Find("LimpMarkerSprite").gameObject.SetActive(false);
-			GameObject tap = Child(walker, "InputController", 0, 0.2f);
+			GameObject tap = Child(walker, "InputController", 0, 0.35f);
 			tap.tag = "GameController";
 			Box<BoxCollider2D>(tap, 0.2f, 0.5f, true);
-			GameObject tagged = Child(walker, "InputTaggedController", 0, 0.2f);
+			GameObject tagged = Child(walker, "InputTaggedController", 0, 0.35f);
 			tagged.tag = "Limpich";
 			Box<BoxCollider2D>(tagged, 0.2f, 0.5f, true);
-			GameObject dead = Child(walker, "LimpDeadAnimation", 0, 0);
+			GameObject dead = Child(walker, "LimpDeadAnimation", 0, 0.15f);
 			dead.AddComponent<SpriteRenderer>();
 			dead.AddComponent<Animator>();
 			dead.AddComponent<LimpichDieController>();
 			foreach (string drop in new[] { "IsDrop", "IsDropBear", "IsDropMummy", "IsDropSaw" })
 				Event(dead, drop, 1f, "DropAnimCompleted");
 			dead.SetActive(false);
-			GameObject label = Child(walker, "bombLabel", 0.1f, 0.45f);
+			GameObject label = Child(walker, "bombLabel", 0.1f, 0.6f);
 			label.AddComponent<TextMesh>();
 			label.AddComponent<MeshRenderer>();
 			return walker;
@@ -185,14 +187,17 @@ namespace GameHost
 			return step;
 		}
 
-		/// <summary>The big stone: a trigger box that feels the pusher and the octagon body StoneBig shapes.</summary>
+		/// <summary>
+		/// The big stone: the octagon body StoneBig shapes and a trigger box that feels the pusher, wide
+		/// enough that a walker pressing the body stays inside it, short of a trap in the next tile.
+		/// </summary>
 		static GameObject BigStone()
 		{
 			GameObject stone = Sprite("BigStoneObject");
 			stone.tag = "BigStone";
 			stone.layer = LayerMask.NameToLayer("Object");
 			stone.AddComponent<Rigidbody2D>().isKinematic = true;
-			Box<BoxCollider2D>(stone, 0.6f, 0.5f, true);
+			Box<BoxCollider2D>(stone, 0.66f, 0.5f, true);
 			stone.AddComponent<PolygonCollider2D>();
 			GameObject anim = Child(stone, "BigStoneAnimationObj", 0, 0);
 			anim.AddComponent<SpriteRenderer>();
@@ -270,10 +275,11 @@ namespace GameHost
 			return drop;
 		}
 
+		/// <summary>A trap in place of a ground tile; once it fires or is jammed it turns solid and walkers walk on it as on ground.</summary>
 		static GameObject TrapObject(Trap.TrapType type)
 		{
 			GameObject trap = Sprite("Trap");
-			trap.layer = LayerMask.NameToLayer("Object");
+			trap.layer = LayerMask.NameToLayer("Ground");
 			trap.AddComponent<Animator>();
 			Box<BoxCollider2D>(trap, 0.64f, 0.64f, true);
 			trap.AddComponent<Trap>().trapType = type;

@@ -93,7 +93,7 @@ namespace GameHost
 				case "tap":
 					float x, y;
 					if (w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) Tap(x, y);
-					else { Vector3 p = Named(Rest(w)).transform.position; Tap(p.x, p.y); }
+					else { Vector3 p = Seen(Named(Rest(w))); Tap(p.x, p.y); }
 					break;
 				case "drag": Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
 				case "key":
@@ -130,6 +130,14 @@ namespace GameHost
 					break;
 			}
 			return !EngineHost.QuitRequested;
+		}
+
+		/// <summary>Where an object shows: the centre of its collider, else its position.</summary>
+		static Vector3 Seen(GameObject go)
+		{
+			Collider2D c = go.GetComponent<Collider2D>();
+			Vector3 p = go.transform.position, s = go.transform.localScale;
+			return c == null ? p : new Vector3(p.x + c.center.x * s.x, p.y + c.center.y * s.y, 0);
 		}
 
 		static string Rest(string[] w) { return string.Join(" ", w.Skip(1)); }

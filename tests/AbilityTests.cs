@@ -61,7 +61,7 @@ public class AbilityTests
 		Session s = new Session();
 		s.StartLevel(1);
 		LimpichController w = s.WaitFor("Limpich_0");
-		Session.Place(w, 8.6f, -2.09f);
+		Session.Place(w, 8.6f, -2.24f);
 		s.Do("wait 0.1");
 		Give(s, "Limpich_0", "skill_3");
 		GameObject wall = LoadTilemaps.Instance.getLevelCell(15, 3);
@@ -88,7 +88,7 @@ public class AbilityTests
 		Assert.Contains("sfxBOMB_BOOM", EngineHost.SoundsPlayed);
 		ParticleSystem blast = Object.FindObjectOfType<ParticleSystem>();
 		Assert.True(blast.isPlaying);
-		Assert.Equal(-2.09f, blast.transform.position.y, 1);
+		Assert.Equal(-2.24f, blast.transform.position.y, 1);
 		Assert.False(Ground(blast.transform.position.x, -2.3f));
 	}
 
@@ -117,9 +117,15 @@ public class AbilityTests
 		Give(s, "Limpich_0", "skill_4");
 		s.WaitUntil(() => w.isBuilding, 1);
 		s.WaitUntil(() => !w.isBuilding, 12);
-		Assert.Equal(8, GameObject.FindGameObjectsWithTag("Step").Length);
+		GameObject[] steps = GameObject.FindGameObjectsWithTag("Step");
+		Assert.Equal(8, steps.Length);
 		Assert.True(w.transform.position.y > y + 0.5f);
 		Assert.True(w.transform.localScale.x < 0);
+
+		// Another walker climbs the finished stairs.
+		LimpichController next = s.WaitFor("Limpich_1");
+		Session.Place(next, steps.Min(o => o.transform.position.x) - 0.3f, y);
+		s.WaitUntil(() => next.transform.position.y > y + 0.5f, 3);
 	}
 
 	[Fact]
@@ -154,7 +160,7 @@ public class AbilityTests
 		Assert.True(w.hasFlyAbility);
 		s.WaitUntil(() => w.transform.position.y < -3f, 6);
 		Assert.Equal(-2f, w._rigidbody.velocity.y, 1);
-		s.WaitUntil(() => w.transform.position.y < -4.6f, 3);
+		s.WaitUntil(() => w.transform.position.y < -4.75f, 3);
 		s.Do("wait 1");
 		Assert.False(w._isDead);
 		Assert.Equal("0", Session.Text("Dead"));
@@ -173,7 +179,7 @@ public class AbilityTests
 		Assert.Equal(x + 1f, w.transform.position.x, 1);
 		s.WaitUntil(() => w.transform.position.x > 3.4f, 2);
 		float y = w.transform.position.y;
-		Assert.True(y > -0.9f);
+		Assert.True(y > -1.05f);
 		s.WaitUntil(() => w.transform.position.x > 4.2f, 1);
 		Assert.Equal(y, w.transform.position.y, 3);
 	}
@@ -186,7 +192,7 @@ public class AbilityTests
 		LimpichController w = s.WaitFor("Limpich_0");
 		s.Do("wait 0.5");
 		Give(s, "Limpich_0", "skill_7");
-		Session.Place(w, 4.6f, -2.09f);
+		Session.Place(w, 4.6f, -2.24f);
 		StoneItem stone = Object.FindObjectOfType<StoneItem>();
 		s.WaitUntil(() => w.hasItem, 2);
 		Assert.False(stone.gameObject.activeSelf);
@@ -194,11 +200,11 @@ public class AbilityTests
 
 		Door door = Object.FindObjectOfType<Door>();
 		float doorY = door.transform.position.y;
-		Session.Place(w, 6.4f, -2.09f);
+		Session.Place(w, 6.4f, -2.24f);
 		s.Do("wait 0.05", "tap Limpich_0", "tap Limpich_0");
 		Assert.True(stone.gameObject.activeSelf);
 		Assert.False(w.hasItem);
-		Session.Place(w, 3f, -2.09f);
+		Session.Place(w, 3f, -2.24f);
 		s.Do("wait 2");
 		Assert.True(Object.FindObjectOfType<ObjectButton>().isUnlock || Object.FindObjectOfType<ObjectButton>().CountLimpichInTrigger >= 999);
 		Assert.Equal(doorY + 0.64f, door.transform.position.y, 2);
@@ -210,12 +216,17 @@ public class AbilityTests
 		Session s = new Session();
 		s.StartLevel(2);
 		LimpichController w = s.WaitFor("Limpich_0");
+		Object.Destroy(Spawner.Instance.gameObject);
+		Object.Destroy(Object.FindObjectOfType<Door>().gameObject);
 		s.Do("wait 0.5");
 		Give(s, "Limpich_0", "skill_8");
 		Trap trap = Object.FindObjectOfType<Trap>();
 		StoneBig stone = Object.FindObjectOfType<StoneBig>();
+		// Eight tiles from the trap, where the door stood: the push has to go on all the way.
+		stone.transform.position = new Vector3(trap.transform.position.x - 5.12f, stone.transform.position.y, 0);
+		Session.Place(w, stone.transform.position.x - 1f, -2.24f);
 		s.WaitUntil(() => w.bigStoneColl == stone, 4);
-		s.WaitUntil(() => trap == null, 12);
+		s.WaitUntil(() => trap == null, 20);
 		Assert.True(stone == null);
 		Assert.False(w._isDead);
 	}

@@ -12,14 +12,14 @@ public class HazardTests
 		s.StartLevel(2);
 		Object.Destroy(Object.FindObjectOfType<StoneBig>().gameObject);
 		LimpichController w = s.WaitFor("Limpich_0");
-		Session.Place(w, 7f, -2.09f);
+		Session.Place(w, 7f, -2.24f);
 		s.WaitUntil(() => w._isDead, 2);
 		Assert.True(w.transform.Find("LimpDeadAnimation").GetComponent<Animator>().GetBool("IsDrop"));
 		Assert.Contains("sfxDIE", EngineHost.SoundsPlayed);
 		s.WaitUntil(() => Session.Text("Dead") == "1", 2);
 
 		LimpichController next = s.WaitFor("Limpich_1");
-		Session.Place(next, 7.5f, -2.09f);
+		Session.Place(next, 7.5f, -2.24f);
 		s.Do("wait 1.5");
 		Assert.False(next._isDead);
 		Assert.True(next.transform.position.x > 8.2f);
@@ -31,13 +31,13 @@ public class HazardTests
 		Session s = new Session();
 		s.StartLevel(3);
 		LimpichController w = s.WaitFor("Limpich_0");
-		Session.Place(w, 6.3f, -4.65f);
+		Session.Place(w, 6.3f, -4.8f);
 		s.WaitUntil(() => w == null || w.CompareTag("Dead"), 4);
 		Assert.Equal("IsDeadBelka", w.deadType);
 		Assert.Contains("sfxShishkaShoot", EngineHost.SoundsPlayed);
 
 		LimpichController next = s.WaitFor("Limpich_1");
-		Session.Place(next, 6.3f, -4.65f);
+		Session.Place(next, 6.3f, -4.8f);
 		s.Do("wait 2.5");
 		Assert.Equal("Limpich", next.tag);
 	}
@@ -62,7 +62,7 @@ public class HazardTests
 		Session s = new Session();
 		s.StartLevel(3);
 		LimpichController w = s.WaitFor("Limpich_0");
-		Session.Place(w, 12.4f, -4.65f);
+		Session.Place(w, 12.4f, -4.8f);
 		s.WaitUntil(() => w._isDead, 3);
 		Assert.Equal("IsDeadPrisoska", w.deadType);
 		Assert.Contains("sfxIndeecShoot", EngineHost.SoundsPlayed);
@@ -84,7 +84,7 @@ public class HazardTests
 		Door door = Object.FindObjectOfType<Door>();
 		float y = door.transform.position.y;
 		LimpichController w = s.WaitFor("Limpich_0");
-		Session.Place(w, 1.6f, -3.37f);
+		Session.Place(w, 1.6f, -3.52f);
 		s.WaitUntil(() => Object.FindObjectOfType<Swith>().SwitchState, 2);
 		s.Do("wait 1.1");
 		Assert.Equal(y + 0.64f, door.transform.position.y, 2);

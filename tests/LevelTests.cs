@@ -85,14 +85,14 @@ public class LevelTests
 		LimpichController w = s.WaitFor("Limpich_0");
 		Assert.Equal(-1.28f, w.transform.position.y, 1);
 		s.Do("wait 1");
-		Assert.Equal(-2.09f, w.transform.position.y, 1);
+		Assert.Equal(-2.24f, w.transform.position.y, 1);
 		float x = w.transform.position.x;
 		s.Do("wait 1");
 		Assert.Equal(x + 1.03f, w.transform.position.x, 1);
 		s.WaitUntil(() => w.transform.localScale.x < 0, 12);
 		Assert.True(w.transform.position.x > 9f);
 
-		Session.Place(w, 6.3f, -3.37f);
+		Session.Place(w, 6.3f, -3.52f);
 		s.WaitUntil(() => w == null, 5);
 		Assert.Equal("1/3", Session.Text("Rescued"));
 		Assert.Equal("1", Session.Text("Rescued_total"));
@@ -106,7 +106,14 @@ public class LevelTests
 		LimpichController w = s.WaitFor("Limpich_0");
 		s.WaitUntil(() => w._isDead, 8);
 		Assert.Equal("isDead", w.deadType);
+		// The body stays where it lands, though the exit lies just ahead of it.
+		float x = w.transform.position.x;
+		Transform exit = GameObject.FindGameObjectWithTag("EndPoint").transform;
+		exit.parent.position += new Vector3(x + 0.6f - exit.position.x, 0, 0);
+		s.Do("wait 1.5");
+		Assert.InRange(w.transform.position.x, x - 0.2f, x + 0.2f);
 		s.WaitUntil(() => Session.Text("Dead") == "1", 3);
+		Assert.Equal("0/5", Session.Text("Rescued"));
 
 		LimpichController next = s.WaitFor("Limpich_1");
 		Session.Place(next, -1f, -0.5f);
@@ -154,7 +161,7 @@ public class LevelTests
 		Assert.Equal(AbilityType.NULL, AbilityManager.Instance.ActiveAbility);
 
 		LimpichController other = s.WaitFor("Limpich_1");
-		Session.Place(other, 8.9f, -2.09f);
+		Session.Place(other, 8.9f, -2.24f);
 		s.Do("wait 0.2");
 		dig.Count = 1;
 		s.Do("tap Limpich_1", "click skill_0", "wait 0.5");

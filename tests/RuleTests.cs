@@ -39,7 +39,7 @@ public class RuleTests
 		Assert.Equal(AbilityType.NULL, w._whotToDo);
 		Assert.Equal(1, build.Count);
 
-		s.WaitUntil(() => w.transform.position.y < -0.85f, 6);
+		s.WaitUntil(() => w.transform.position.y < -1f, 6);
 		s.Do("set skill_1 Ability.Count 1", "tap Limpich_0", "click skill_1", "wait 0.1");
 		Assert.Equal(1, Session.Get<Animation>("skill_1").timesPlayed);
 		Assert.Equal(AbilityType.NULL, w._whotToDo);

@@ -14,6 +14,8 @@ namespace UnityEngine
 		internal static Dictionary<long, Contact> contacts = new Dictionary<long, Contact>();
 		const float Gravity = 9.81f;
 		const float MarchStep = 0.05f;
+		/// <summary>The friction of the engine's default material.</summary>
+		const float Friction = 0.4f;
 		static readonly Vector2[] axes =
 		{
 			new Vector2(0, 1), new Vector2(0, -1), new Vector2(1, 0), new Vector2(-1, 0),
@@ -114,7 +116,12 @@ namespace UnityEngine
 			Move(rb, Mul(push, share));
 			Vector2 v = rb.velocity;
 			float along = Dot(v, n);
-			if (along < 0f) rb.velocity = Add(v, Mul(n, -along));
+			if (along >= 0f) return;
+			// The contact stops the speed into the surface, and friction takes up to 0.4 of that from the speed along it.
+			v = Add(v, Mul(n, -along));
+			Vector2 tangent = new Vector2(-n.y, n.x);
+			float slide = Dot(v, tangent), loss = System.Math.Min(System.Math.Abs(slide), -along * Friction);
+			rb.velocity = Add(v, Mul(tangent, slide > 0f ? -loss : loss));
 		}
 
 		/// <summary>The shortest move that takes shape a out of shape b, or zero.</summary>

@@ -20,7 +20,7 @@ namespace UnityEngine
 		public static implicit operator bool(RaycastHit2D hit) { return hit.hit != null; }
 	}
 
-	/// <summary>A collider keeps its shape in world space, rebuilt when its position, scale or shape data change.</summary>
+	/// <summary>A collider keeps its shape in world space, rebuilt when its position, scale, offset or shape data change.</summary>
 	public class Collider2D : Behaviour
 	{
 		static int nextId;
@@ -34,8 +34,11 @@ namespace UnityEngine
 		internal Rigidbody2D body;
 		int builtVersion = -1;
 		float bx, by, bsx, bsy;
+		Vector2 centerValue;
 
 		public bool isTrigger { get; set; }
+		/// <summary>The shape's offset from the object's position, in its local (scaled) space.</summary>
+		public Vector2 center { get { return centerValue; } set { centerValue = value; version++; } }
 		internal override void OnAttach() { Physics2D.colliders.Add(this); }
 		internal override void OnDetach() { Physics2D.colliders.Remove(this); }
 
@@ -47,7 +50,7 @@ namespace UnityEngine
 			Vector3 p = t.position, s = t.lossyScale;
 			if (builtVersion == version && p.x == bx && p.y == by && s.x == bsx && s.y == bsy) return;
 			builtVersion = version; bx = p.x; by = p.y; bsx = s.x; bsy = s.y;
-			Build(new Vector2(p.x, p.y), s.x, s.y);
+			Build(new Vector2(p.x + centerValue.x * s.x, p.y + centerValue.y * s.y), s.x, s.y);
 		}
 
 		internal virtual void Build(Vector2 p, float sx, float sy) { }
