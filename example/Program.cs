@@ -171,9 +171,9 @@ namespace GameHost
 			string[] windows = EngineHost.SceneObjects.Where(o => o.activeInHierarchy && o.GetComponents<MonoBehaviour>().Any(m => m.GetType().Name.StartsWith("GUI_window_")) || o.name == "Win_Form" && o.activeInHierarchy || o.name == "Pause_panel" && o.activeInHierarchy).Select(o => o.name).ToArray();
 			lines.Add("Windows: " + string.Join(", ", windows));
 			foreach (GameObject o in EngineHost.SceneObjects.Where(o => o.activeInHierarchy && o.GetComponent<UILabel>() != null))
-				lines.Add("Label " + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + ": " + o.GetComponent<UILabel>().text);
+				lines.Add(Label(o, o.GetComponent<UILabel>().text));
 			foreach (GameObject o in EngineHost.SceneObjects.Where(o => o.activeInHierarchy && o.GetComponent<TextMesh>() != null))
-				lines.Add("Label " + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + ": " + o.GetComponent<TextMesh>().text);
+				lines.Add(Label(o, o.GetComponent<TextMesh>().text));
 			foreach (GameObject o in EngineHost.SceneObjects.Where(o => o.GetComponent<LimpichController>() != null))
 			{
 				LimpichController l = o.GetComponent<LimpichController>();
@@ -181,6 +181,11 @@ namespace GameHost
 				lines.Add(string.Format(CultureInfo.InvariantCulture, "Walker {0} at ({1:F2}, {2:F2}) tag {3} ability {4}{5}", o.name, p.x, p.y, o.tag, l._whotToDo, l._isDead ? " dead" : ""));
 			}
 			return string.Join(Environment.NewLine, lines);
+		}
+
+		static string Label(GameObject o, string text)
+		{
+			return "Label " + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + ": " + text;
 		}
 
 		static string Describe(GameObject go)
