@@ -90,6 +90,10 @@ public class AbilityTests
 		Assert.True(blast.isPlaying);
 		Assert.Equal(-2.24f, blast.transform.position.y, 1);
 		Assert.False(Ground(blast.transform.position.x, -2.3f));
+		// The next walker walks into the crater, climbs out and reaches an exit beyond it.
+		Transform exit = GameObject.FindGameObjectWithTag("EndPoint").transform;
+		exit.parent.position += new Vector3(blast.transform.position.x + 1.5f - exit.position.x, 1.28f, 0);
+		s.WaitUntil(() => Session.Text("Rescued") == "1/3", 15);
 	}
 
 	[Fact]

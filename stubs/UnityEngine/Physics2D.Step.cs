@@ -117,10 +117,11 @@ namespace UnityEngine
 			Vector2 v = rb.velocity;
 			float along = Dot(v, n);
 			if (along >= 0f) return;
-			// The contact stops the speed into the surface, and friction takes up to 0.4 of that from the speed along it.
+			// The contact stops the speed into the surface; where it carries the body (a floor-like contact),
+			// friction takes up to 0.4 of that from the speed along it. Steep contacts let the body slide.
 			v = Add(v, Mul(n, -along));
 			Vector2 tangent = new Vector2(-n.y, n.x);
-			float slide = Dot(v, tangent), loss = System.Math.Min(System.Math.Abs(slide), -along * Friction);
+			float slide = Dot(v, tangent), loss = n.y < 0.7f ? 0f : System.Math.Min(System.Math.Abs(slide), -along * Friction);
 			rb.velocity = Add(v, Mul(tangent, slide > 0f ? -loss : loss));
 		}
 
