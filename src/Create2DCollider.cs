@@ -391,9 +391,9 @@ public class Create2DCollider : MonoBehaviour
             {
 
 
-                // Pixels at 31 or above move out by one so both halves of the texture span
+                // Pixels at 32 or above move out by one so both halves of the texture span
                 // symmetrically about the centre.
-                if (paths[i][j].x >= 31)
+                if (paths[i][j].x >= 32)
                 {
                     xPos = (int)paths[i][j].x + 1;
                 }
@@ -401,7 +401,7 @@ public class Create2DCollider : MonoBehaviour
                 {
                     xPos = (int)paths[i][j].x;
                 }
-                if (paths[i][j].y >= 31)
+                if (paths[i][j].y >= 32)
                 {
                     yPos = (int)paths[i][j].y + 1;
                 }
@@ -430,8 +430,14 @@ public class Create2DCollider : MonoBehaviour
         {
             case ColliderType.EdgeCollider:
                 // The first path goes to the existing edge collider and each later one adds
-                // another.
-                this.GetComponent<EdgeCollider2D>().points = paths[0];
+                // another; those of an earlier bake go, and with no path none stays.
+                var oldEdges = this.GetComponents<EdgeCollider2D>();
+                for (int i = paths.Count() > 0 ? 1 : 0; i < oldEdges.Length; i++)
+                {
+                    DestroyImmediate(oldEdges[i]);
+                }
+                if (paths.Count() > 0)
+                    this.GetComponent<EdgeCollider2D>().points = paths[0];
                 for (int i = 1; i < paths.Count(); i++)
                 {
                     this.gameObject.AddComponent<EdgeCollider2D>().points = paths[i];
@@ -540,8 +546,8 @@ public class Create2DCollider : MonoBehaviour
             return array;
 
         List<Vector2> newArray = new List<Vector2>();
-        // Keeps the point before each change in the given coordinate, dropping the middles of
-        // straight runs along that axis.
+        // Keeps the point before each change in the given coordinate and the last point, dropping
+        // the middles of straight runs along that axis.
         int i = 2;
         newArray.Add(array[0]);
 
@@ -579,6 +585,7 @@ public class Create2DCollider : MonoBehaviour
             }
         }
 
+        newArray.Add(array[array.Count - 1]);
         return newArray;
     }
 }

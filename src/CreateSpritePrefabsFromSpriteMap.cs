@@ -32,7 +32,7 @@ public class CreateSpritePrefabsFromSpriteMap : MonoBehaviour {
 			{
 				if(numberLoadLevel > this.LevelsCount )
 				{
-					return;
+					break;
 				}
 				
 				
@@ -47,8 +47,14 @@ public class CreateSpritePrefabsFromSpriteMap : MonoBehaviour {
 				
 				
 				
+				// A level that failed to load is skipped.
+				if(levelXmlT == null)
+				{
+					Debug.Log("No level " + numberLoadLevel);
+					numberLoadLevel++;
+					continue;
+				}
 				XmlDocument levelXml = new XmlDocument ();
-				// A level that failed to load leaves levelXmlT null, and this line then throws.
 				levelXml.LoadXml (levelXmlT.text);
 				TileMapStruct mapStruct = GetGroundInfo (levelXml);
 				

@@ -88,12 +88,14 @@ public class DataTests
 		Directory.SetCurrentDirectory(work);
 		try
 		{
-			s.Do("add Tools CreateSpritePrefabsFromSpriteMap", "set Tools CreateSpritePrefabsFromSpriteMap.LevelsCount 3",
+			s.Do("add Tools CreateSpritePrefabsFromSpriteMap", "set Tools CreateSpritePrefabsFromSpriteMap.LevelsCount 4",
 				"set Tools CreateSpritePrefabsFromSpriteMap.create CreateSprites", "set Tools CreateSpritePrefabsFromSpriteMap.Bake true");
 			string[] sprites = Directory.GetFiles(Path.Combine(levels, "ground_0", "sprites")).Select(Path.GetFileName).OrderBy(n => n).ToArray();
 			Assert.Equal(new[] { "sprite177.png", "sprite178.png", "sprite179.png", "sprite180.png" }, sprites);
 			Texture2D sheet = Resources.Load<Texture2D>("Levels/ground_0");
 			Texture2D third = Resources.Load<Texture2D>("Levels/ground_0/sprites/sprite179");
+			// Level 4 does not exist: it is skipped and the bake ends.
+			Assert.False(Session.Get<CreateSpritePrefabsFromSpriteMap>("Tools").Bake);
 			Assert.Equal(64, third.width);
 			Assert.Equal(sheet.GetPixels(128, 0, 64, 64), third.GetPixels());
 
@@ -110,11 +112,16 @@ public class DataTests
 
 	static GameObject Sprite64(int transparentCorner)
 	{
+		return Sprite64((x, y) => x < 64 - transparentCorner || y < 64 - transparentCorner);
+	}
+
+	static GameObject Sprite64(Func<int, int, bool> opaque)
+	{
 		Texture2D tex = new Texture2D(64, 64, TextureFormat.ARGB32, false);
 		Color[] pixels = new Color[64 * 64];
 		for (int y = 0; y < 64; y++)
 			for (int x = 0; x < 64; x++)
-				pixels[y * 64 + x] = new Color(1, 1, 1, x >= 64 - transparentCorner && y >= 64 - transparentCorner ? 0 : 1);
+				pixels[y * 64 + x] = new Color(1, 1, 1, opaque(x, y) ? 1 : 0);
 		tex.SetPixels(pixels);
 		GameObject go = new GameObject("Shape");
 		go.transform.position = new Vector3(20, 20, 0);
@@ -141,6 +148,23 @@ public class DataTests
 		s.Do("wait 0.05");
 		Assert.Null(edge.GetComponent<PolygonCollider2D>());
 		Assert.True(edge.GetComponent<EdgeCollider2D>().points.Length >= 3);
+
+		// Two blobs give two edge colliders, and baking again replaces them.
+		GameObject blobs = Sprite64((x, y) => y >= 8 && y < 24 && (x < 16 || x >= 40));
+		blobs.transform.position = new Vector3(40, 20, 0);
+		Create2DCollider twice = blobs.AddComponent<Create2DCollider>();
+		twice.typeOfUseCollider = ColliderType.EdgeCollider;
+		s.Do("wait 0.05");
+		twice.BAKE = true;
+		s.Do("wait 0.05");
+		Assert.Equal(2, blobs.GetComponents<EdgeCollider2D>().Length);
+
+		// A clear sprite bakes to no edge at all.
+		Create2DCollider clear = Sprite64((x, y) => false).AddComponent<Create2DCollider>();
+		clear.typeOfUseCollider = ColliderType.EdgeCollider;
+		s.Do("wait 0.05");
+		Assert.True(clear.isCompliteBake);
+		Assert.Empty(clear.GetComponents<EdgeCollider2D>());
 	}
 
 	[Fact]
