@@ -109,8 +109,8 @@ public class GUI_window_main : MonoBehaviour {
 	
 	public void Update () 
 	{
-		// Holding Escape on the main screen quits the application.
-		if (Input.GetKey(KeyCode.Escape))
+		// Pressing Escape on the main screen quits the application.
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			Debug.Log("Back key main");
 			Application.Quit();

@@ -113,6 +113,7 @@ public class GUI_window_settings : MonoBehaviour
 				PlayerPrefs.SetInt ("vibro", 1);		
 				Toggle_music.value = true;
 				Toggle_sound.value = true;
+				NGUITools.soundVolume = 1;
 				Toggle_vibro.value = true;
 				menuMusicController.StartMenuMusic();					
 		}

@@ -51,10 +51,12 @@ public class GameDataManager : MonoBehaviour {
 
 	void Awake ()
 	{
-		// Awake sets the save path before loading; with no file, one entry per level is created
-		// with only the first unlocked.
+		// Awake sets the save path and reads a count of -1 from prefs before loading; with no file,
+		// one entry per level is created with only the first unlocked.
 		filepath = Application.persistentDataPath + "/GameData.dat";
 		instance = this;
+		if (countLevels == -1)
+			countLevels = RALTAVEXPlayerPrefs.GetInt("countLevel");
 		listOfLevelsButtonsGo = new List<GameObject>();
 		LoadGameData ();
 		Init ();

@@ -21,12 +21,14 @@ public class GroupController : MonoBehaviour
 						WalkmanGroups [index].GroupStart ();
 			ActiveGroups++;
 				} else {
-			// Does nothing when every group is already walking; counter wraps back to 0 after 100.
+			// Does nothing when every group is already walking; else picks again, up to 100 times
+			// before counter wraps back to 0.
 			if(ActiveGroups>=WalkmanGroups.Length){
 				return;
 			}
 			if(counter<100){
 				counter++;
+				RunRandomGroup ();
 			}
 			else{
 				counter=0;

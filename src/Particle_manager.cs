@@ -29,9 +29,8 @@ public class Particle_manager : MonoBehaviour {
 		else{
 			if(Input.touchCount>0){
 					if(Input.GetTouch(0).phase == TouchPhase.Moved){
-						// Converts the touch's frame delta rather than its screen position into
-						// world space.
-						Vector3 pos = cam.ScreenToWorldPoint(Input.GetTouch(0).deltaPosition);
+						// Follows the touch's world position, with z flattened to 0.
+						Vector3 pos = cam.ScreenToWorldPoint(Input.GetTouch(0).position);
 						
 						particle.transform.localPosition = new Vector3(pos.x, pos.y, 0);
 						if(!system.isPlaying){

@@ -32,7 +32,7 @@ public class WalkmanGroup : MonoBehaviour
 		public IEnumerator EnableAnim (float time, WalkmanController wc)
 		{
 				yield return new WaitForSeconds (time);
-				wc.anim.enabled = true;
+				wc.anim.enabled = !_pause;
 		}
 	
 		/// <summary>

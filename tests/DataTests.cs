@@ -38,6 +38,16 @@ public class DataTests
 	}
 
 	[Fact]
+	public void ALevelPlayedWithoutASaveFileSavesOneEntryPerLevel()
+	{
+		Session s = new Session();
+		File.Delete(SaveFile);
+		s.StartLevel(1);
+		s.Do("wait 1", "quit");
+		Assert.Equal(new[] { false, true, true }, ((GameData)BinarySaver.Load(SaveFile)).unLockedLevel);
+	}
+
+	[Fact]
 	public void SaveFileNamingAForeignTypeIsRefused()
 	{
 		new Session();

@@ -74,6 +74,10 @@ public class MenuTests
 		Assert.Null(Session.Find("Adv_window"));
 
 		s.Do("key Escape");
+		// The key is still held the next frame, when the main window is back.
+		Input.keysHeld.Add(KeyCode.Escape);
+		Game.Frames(1);
+		Assert.False(EngineHost.QuitRequested);
 		Assert.NotNull(Session.Find("main"));
 		s.Do("click Button_settings", "click Settings_back");
 		Assert.NotNull(Session.Find("main"));
@@ -176,6 +180,11 @@ public class MenuTests
 		Assert.Equal(1f, particles.particle.transform.localPosition.x, 2);
 		Assert.Equal(1f, particles.particle.transform.localPosition.y, 2);
 		Assert.False(particles.system.isPlaying);
+		// A touch moving without the mouse puts the particles under the finger.
+		EngineHost.SetTouch(Camera.main.WorldToScreenPoint(new Vector3(2, 1, 0)), new Vector2(5, 5), TouchPhase.Moved);
+		Game.Frames(1);
+		Assert.Equal(2f, particles.particle.transform.localPosition.x, 2);
+		Assert.Equal(1f, particles.particle.transform.localPosition.y, 2);
 	}
 
 	[Fact]
