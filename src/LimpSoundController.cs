@@ -167,6 +167,9 @@ public class LimpSoundController : MonoBehaviour
 			case SFX_SOUND.SFX_BUTTON_CLICK:
 				audio.PlayOneShot(sfxBUTTON_CLICK);
 				break;
+			case SFX_SOUND.SFX_BUTTON_TICK:
+				audio.PlayOneShot(sfxButtonTick);
+				break;
 			case SFX_SOUND.SFX_DIGING:
 				audio.PlayOneShot(sfxDIGING);
 				break;

@@ -120,8 +120,9 @@ public class Limpich : MonoBehaviour
 		frontColl = Physics2D.OverlapCircle(_frontPoint.position, 0.015f, 1 << LayerMask.NameToLayer("Ground") | 1 << LayerMask.NameToLayer("Object") | 1 << LayerMask.NameToLayer("Default"));
 		
 		// Only Default-layer hits are scanned for the Wall tag, so a creature standing as a wall
-		// turns walkers back.
+		// turns walkers back, once however many of its colliders are hit.
 		Collider2D[] frontColls = Physics2D.OverlapCircleAll(_frontPoint.position, 0.015f, 1 << LayerMask.NameToLayer("Default"));
+		bool turnedAtWall = false;
 		if (this.groundColl != null)
 		{
 			foreach (var item in frontColls) 
@@ -129,6 +130,8 @@ public class Limpich : MonoBehaviour
 				if (item.CompareTag("Wall"))
 				{
 					this.FlipNow();
+					turnedAtWall = true;
+					break;
 				}
 			}
 			
@@ -237,9 +240,9 @@ public class Limpich : MonoBehaviour
 					}
 				}
 				
-				// Front contacts that are not buttons make the creature turn, open a switch, or
-				// leave through the exit; deadly objects, other creatures and trigger zones are
-				// passed through.
+				// Front contacts that are not buttons make the creature turn (unless it has just
+				// turned at a wall), open a switch, or leave through the exit; deadly objects, other
+				// creatures and trigger zones are passed through.
 				if (!startedPick && (!this._isWork || !_isPick))
 				{
 					if (frontColl.tag != "ObjectButton")
@@ -258,7 +261,7 @@ public class Limpich : MonoBehaviour
 							{
 								this.TeleportLimpich();
 							}
-							else
+							else if (!turnedAtWall)
 							{
 								this.Flip();
 							}
@@ -296,8 +299,9 @@ public class Limpich : MonoBehaviour
 			_anim.SetBool("isGround", false);
 			_anim.SetBool("Idle", true);
 			Vector2 temp = _rigidbody.velocity;
-			// This sets a copy only; the rigidbody velocity is left as it is.
+			// Horizontal speed is cleared in the air; the vertical speed is kept.
 			temp.Set(0f, _rigidbody.velocity.y);
+			_rigidbody.velocity = temp;
 		}
 		
 		// A fall faster than 5.5 units per second downward marks the creature dead; Dead runs on
@@ -345,15 +349,19 @@ public class Limpich : MonoBehaviour
 		_isDig = true;
 		
 		GameObject groundGo = null;
-		// A null hit here would throw, since the tag is read without a check.
-		Collider2D groundCol = Physics2D.OverlapPoint(new Vector2(_groundPoint.position.x, _groundPoint.position.y));
-		if (groundCol.tag == "Ground")
+		// Only the Ground layer is probed, so the creature's own colliders are not taken for the
+		// ground.
+		Collider2D groundCol = Physics2D.OverlapPoint(new Vector2(_groundPoint.position.x, _groundPoint.position.y), 1 << LayerMask.NameToLayer("Ground"));
+		if (groundCol != null && groundCol.tag == "Ground")
 		{
 			groundGo = groundCol.gameObject;
 		}
 		else
 		{
-			// This early exit leaves _isWork and _isDig set.
+			// With no Ground under the feet the dig does not start, and the creature can move and
+			// work again.
+			_isWork = false;
+			_isDig = false;
 			yield break;
 		}
 		_rigidbody.velocity = Vector3.zero;

@@ -531,7 +531,7 @@ public class LimpichController : MonoBehaviour
 
                     if (frontCollider.tag == "Ground" || frontCollider.tag == "Stone")
                     {
-                        StartCoroutine(Pick(frontCollider.gameObject));
+                        StartCoroutine("Pick", frontCollider.gameObject);
                     }
                     else
                     {
@@ -730,6 +730,8 @@ public class LimpichController : MonoBehaviour
                 _isWork = false;
                 _pickIsNow = false;
                 StopCoroutine("Pick");
+                _animator.SetBool("Pick", false);
+                limpichMoveSpeed = DEFAULT_MOVE_SPEED;
             }
             if (!isFlying && !isRunningModeInFly && !isOnStep)
             {

@@ -71,6 +71,30 @@ public class AbilityTests
 	}
 
 	[Fact]
+	public void TunnelStopsWhenTheWalkerLosesTheGround()
+	{
+		Session s = new Session();
+		s.StartLevel(1);
+		LimpichController w = s.WaitFor("Limpich_0");
+		Session.Place(w, 8.6f, -2.24f);
+		s.Do("wait 0.1");
+		Give(s, "Limpich_0", "skill_3");
+		Animator anim = w.GetComponent<Animator>();
+		s.WaitUntil(() => anim.GetBool("Pick"), 3);
+		// The floor under the walker gives way in the middle of its first swing: the tunnel stops
+		// and the wall ahead is cut no further.
+		float x = w.transform.position.x;
+		LoadTilemaps.Instance.getLevelCell(x, -2.56f).SendMessage("DigSphere", new DigOptions(x, -2.24f, 26, 26, AbilityType.Bomb));
+		s.WaitUntil(() => w._whotToDo == AbilityType.NULL, 1);
+		SpriteRenderer wall = LoadTilemaps.Instance.getLevelCell(15, 3).GetComponent<SpriteRenderer>();
+		Sprite cut = wall.sprite;
+		s.Do("wait 3");
+		Assert.Same(cut, wall.sprite);
+		Assert.False(anim.GetBool("Pick"));
+		Assert.Equal(LimpichController.DEFAULT_MOVE_SPEED, w.limpichMoveSpeed);
+	}
+
+	[Fact]
 	public void BombCountsDownBlastsAndKillsItsWalker()
 	{
 		Session s = new Session();

@@ -248,6 +248,14 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 
+		/// <summary>Starts the named coroutine method with one argument; StopCoroutine(methodName) stops it.</summary>
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			int n = Engine.coroutines.Count;
+			Engine.Call(this, methodName, value, true);
+			return n < Engine.coroutines.Count ? Engine.coroutines[n] : null;
+		}
+
 		public void StopCoroutine(string methodName)
 		{
 			foreach (Coroutine c in Engine.coroutines)
