@@ -3,6 +3,8 @@ using UnityEngine;
 public class DestroyBlock : MonoBehaviour
 {
 	private Vector2 radius = new Vector2(26, 23);
+	// The sprite and texture the last dig made; the next dig releases them.
+	private Sprite dugSprite;
 	
 	/// <summary>
 	/// Sends Dig to Ground-layer colliders within radius.x/100 units (26 gives 0.26). DigDown
@@ -130,6 +132,12 @@ public class DestroyBlock : MonoBehaviour
         myTex.Apply();
         Sprite mySprite = Sprite.Create(myTex, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
         mySpr.sprite = mySprite;
+        if (dugSprite != null)
+        {
+            Destroy(dugSprite.texture);
+            Destroy(dugSprite);
+        }
+        dugSprite = mySprite;
         if (gameObject.GetComponent<Create2DCollider>() != null)
         {
             gameObject.GetComponent<Create2DCollider>().BAKE = true;

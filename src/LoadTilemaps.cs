@@ -113,7 +113,7 @@ public class LoadTilemaps : MonoBehaviour {
 	/// </summary>
 	public bool CreateMap(MapInfo map){
 		try{
-			int numberOfLevel = int.Parse(_numberLoadLevel);
+			int numberOfLevel = NumberLoadLevelInt;
 			// The camera limits are set before any tile is placed, using the map size counted in
 			// cells and the cell size in world units.
 			Camera.main.GetComponent<SwapCamera>().SetBorder(map.height, map.width, _offset);
@@ -159,9 +159,10 @@ public class LoadTilemaps : MonoBehaviour {
 			SpriteNumber.Sort();
 		
 			//Загружаем префабы в соответствии с уникальными спрайтами из Ground
+			spritePrefabs.Clear();
 			for (int i = subMap.firstGidNumber; i < subMap.firstGidNumber + SpriteNumber.Count; ++i) {
-				// spritePrefabs is a field and is never cleared, so a second load adds to the
-				// prefabs left over from the previous level.
+				// spritePrefabs is a field, emptied above, so a second load holds only the
+				// prefabs of its own tileset.
 				spritePrefabs.Add((GameObject)Resources.Load(string.Format("Levels/" + subMap.sourcePath + "/prefabs/sprite{0}", SpriteNumber[i - subMap.firstGidNumber])));
 			}
 

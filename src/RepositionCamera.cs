@@ -29,7 +29,7 @@ public class RepositionCamera : MonoBehaviour {
 			// Only moves right, and only when the spawner lies past the right screen edge; 0.32
 			// adds a margin beyond it.
 			if (dx > 0) {
-				transform.position = new Vector3(transform.position.x + dx + 0.32f, transform.position.y);
+				transform.position = new Vector3(transform.position.x + dx + 0.32f, transform.position.y, transform.position.z);
 			}
 		}
 	}

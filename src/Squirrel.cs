@@ -62,13 +62,13 @@ public class Squirrel : MonoBehaviour {
 		if(hit)
 		{
 			GameObject go = Instantiate(Resources.Load("Prefabs/Objects/SquirrelTriggerZone")) as GameObject;
-			go.transform.position = hit.transform.position;
+			go.transform.position = hit.point;
 
 			zone = go.GetComponent<SquirrelTriggerZone>();
                
 			// Free-fall time from t = sqrt(s/9.8) plus a per-type animation delay; e.g. s = 3.92
 			// gives t = 0.63, plus 0.4 for Shiska is 1.03.
-			float s = Mathf.Abs (hit.transform.position.y - instantiatePosition.transform.position.y);
+			float s = Mathf.Abs (hit.point.y - instantiatePosition.transform.position.y);
 			float t = Mathf.Sqrt(s/9.8f);
 			float animTime = 0;
 			if(this.shishkaType == BelkaType.Shiska)

@@ -112,11 +112,12 @@ public class StoneBig : MonoBehaviour
 	
 		_bigStoneAnimationObj.SetActive(true);
 		
-		// Assumes a pusher is set; a drop with no owner throws here.
-		limpOwner.StopPush();
+		// A stone its pusher has released can still drop in, with no pusher to stop.
+		if(limpOwner != null)
+			limpOwner.StopPush();
 					
 		// Negative x scale means the pusher faces left, choosing the mirrored animation.
-		if(limpOwner.transform.localScale.x < 0)
+		if(limpOwner != null && limpOwner.transform.localScale.x < 0)
 		{
 			_bigStoneAnimationObj.GetComponent<Animator>().SetBool("IsDropLeft",true);
 		}

@@ -113,15 +113,15 @@ public class TutorialController : MonoBehaviour {
 			{
                 // Climbs up to the outermost object tagged Limpich so the arrow follows the
                 // creature root.
-                while (first.transform.parent != null && first.transform.parent.gameObject != null && first.transform.gameObject.CompareTag("Limpich")) 
+                while (first.transform.parent != null && first.transform.parent.gameObject != null && first.transform.parent.gameObject.CompareTag("Limpich")) 
 				{					
 					first = first.transform.parent.gameObject;
 				}
-                // On the third level the arrow must point at a creature that is alive and cannot
-                // fly; if none exist, the search repeats next frame.
-                if (curLevel == 2)
+                // The arrow must point at a creature that is alive, and on the third level one that
+                // cannot fly; if none exist, the search repeats next frame.
+                if (curLevel == 2 || first.GetComponent<LimpichController>() == null || first.GetComponent<LimpichController>()._isDead)
                 {
-                    if (first.GetComponent<LimpichController>().hasFlyAbility || first.GetComponent<LimpichController>()._isDead)  // нужно ли проводить анализ 
+                    if (first.GetComponent<LimpichController>() == null || first.GetComponent<LimpichController>().hasFlyAbility || first.GetComponent<LimpichController>()._isDead)  // нужно ли проводить анализ 
                     {
                         first = null;
                         GameObject[] limps = GameObject.FindGameObjectsWithTag("Limpich");
@@ -130,7 +130,7 @@ public class TutorialController : MonoBehaviour {
                             LimpichController lscript = limp.GetComponent<LimpichController>();
                             if (lscript != null)
                             {
-                                if ((!lscript.hasFlyAbility) && (!lscript._isDead))
+                                if ((curLevel != 2 || !lscript.hasFlyAbility) && (!lscript._isDead))
                                     first = limp;
                             }
                         }

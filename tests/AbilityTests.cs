@@ -36,6 +36,13 @@ public class AbilityTests
 		Assert.False(Ground(3.84f, -2.35f));
 		Assert.True(Ground(3.84f, -2.6f));
 		Assert.True(Ground(3.4f, -2.3f));
+
+		// A second dig keeps the first hole and releases the sprite and texture the first one made.
+		Sprite dug = tile.GetComponent<SpriteRenderer>().sprite;
+		tile.SendMessage("DigSphere", new DigOptions(3.6f, -2.24f, 26, 26, AbilityType.DigDown));
+		s.Do("wait 0.05");
+		Assert.Equal(0f, Alpha(tile, 3.84f, -2.3f));
+		Assert.True(dug == null && dug.texture == null);
 	}
 
 	[Fact]
@@ -257,5 +264,21 @@ public class AbilityTests
 		s.WaitUntil(() => trap == null, 20);
 		Assert.True(stone == null);
 		Assert.False(w._isDead);
+	}
+
+	[Fact]
+	public void AStonePushedOffALedgeJamsATrapBelowWithoutItsPusher()
+	{
+		Session s = new Session();
+		s.StartLevel(3);
+		GameObject trap = Object.Instantiate(Resources.Load("Prefabs/Objects/Trap")) as GameObject;
+		trap.transform.position = new Vector3(3.2f, -5.12f, 0);
+		GameObject stone = Object.Instantiate(Resources.Load("Prefabs/Objects/BigStoneObject")) as GameObject;
+		stone.transform.position = new Vector3(2.2f, -0.695f, 0);
+		s.WaitFor("Limpich_0");
+		Object.Destroy(Spawner.Instance.gameObject);
+		Give(s, "Limpich_0", "skill_8");
+		s.WaitUntil(() => stone == null, 8);
+		Assert.True(trap.GetComponent<Trap>() == null);
 	}
 }

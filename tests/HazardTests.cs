@@ -31,6 +31,10 @@ public class HazardTests
 		Session s = new Session();
 		s.StartLevel(3);
 		LimpichController w = s.WaitFor("Limpich_0");
+		// On the floor under the squirrel, as wide as a walker goes while a cone falls 1.94.
+		SquirrelTriggerZone zone = Object.FindObjectOfType<SquirrelTriggerZone>();
+		Assert.Equal(-4.8f, zone.transform.position.y, 2);
+		Assert.Equal(1.74f, zone.GetComponent<BoxCollider2D>().size.x, 2);
 		Session.Place(w, 6.3f, -4.8f);
 		s.WaitUntil(() => w == null || w.CompareTag("Dead"), 4);
 		Assert.Equal("IsDeadBelka", w.deadType);

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -55,6 +57,23 @@ public class LevelTests
 		Assert.Equal(33, Session.Get<Ability>("skill_0").Count);
 		Assert.Equal(30, Session.Get<Ability>("skill_8").Count);
 		Assert.Equal("2 : 59", Session.Text("Timer_Label"));
+	}
+
+	[Fact]
+	public void AnotherMapBuildsFromItsOwnTilesetWhateverTheLevelIsNamed()
+	{
+		Session s = new Session();
+		s.StartLevel(1);
+		for (int gid = 177; gid <= 180; gid++)
+		{
+			string name = "sprite" + gid;
+			EngineHost.RegisterPrefab("Levels/ground_1/prefabs/" + name, () => new GameObject(name));
+		}
+		XmlDocument doc = new XmlDocument();
+		doc.LoadXml(File.ReadAllText("Assets/Resources/Levels/level1.xml").Replace("ground_0.png", "ground_1.png"));
+		LoadTilemaps.Instance._numberLoadLevel = "bonus";
+		Assert.True(LoadTilemaps.Instance.CreateMap(new MapInfo(doc)));
+		Assert.Null(LoadTilemaps.Instance.getLevelCell(0, 0).GetComponent<DestroyBlock>());
 	}
 
 	[Fact]
@@ -296,6 +315,22 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void TutorialArrowLeavesADeadWalkerForALiveOne()
+	{
+		Session s = new Session();
+		s.StartLevel(1);
+		LimpichController w = s.WaitFor("Limpich_0");
+		s.Do("wait 3.5");
+		Session.Place(w, -1f, -0.5f);
+		LimpichController next = s.WaitFor("Limpich_1");
+		s.Do("wait 0.1");
+		Assert.NotNull(w);
+		Assert.NotNull(ArrowOn(next.gameObject));
+		s.Do("tap Limpich_1", "wait 0.1");
+		Assert.NotNull(ArrowOn(Session.Find("skill_0")));
+	}
+
+	[Fact]
 	public void SecondTutorialWaitsForTheBlockerSkillFirst()
 	{
 		Session s = new Session();
@@ -342,6 +377,7 @@ public class LevelTests
 		Camera.main.gameObject.AddComponent<RepositionCamera>();
 		s.Do("wait 0.1");
 		Assert.Equal(14f - 9.92f + 4.8f + 0.32f, Camera.main.transform.position.x, 2);
+		Assert.Equal(-10f, Camera.main.transform.position.z);
 	}
 
 	[Fact]

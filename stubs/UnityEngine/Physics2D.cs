@@ -14,7 +14,8 @@ namespace UnityEngine
 	{
 		internal Collider2D hit;
 		internal float fraction;
-		internal Vector2 point;
+		internal Vector2 pointValue;
+		public Vector2 point { get { return pointValue; } }
 		public Collider2D collider { get { return hit; } }
 		public Transform transform { get { return hit == null ? null : hit.transform; } }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.hit != null; }
@@ -208,7 +209,7 @@ namespace UnityEngine
 				if (!Usable(c, layerMask, x0, y0, x1, y1)) continue;
 				float t = LineFraction(c, start, end);
 				if (t < 0f) continue;
-				RaycastHit2D h = new RaycastHit2D { hit = c, fraction = t, point = Lerp(start, end, t) };
+				RaycastHit2D h = new RaycastHit2D { hit = c, fraction = t, pointValue = Lerp(start, end, t) };
 				int i = hits.Count;
 				while (i > 0 && hits[i - 1].fraction > t) i--;
 				if (first) { if (i == 0) { hits.Clear(); hits.Add(h); } }
