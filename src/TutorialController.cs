@@ -119,9 +119,10 @@ public class TutorialController : MonoBehaviour {
 				}
                 // The arrow must point at a creature that is alive, and on the third level one that
                 // cannot fly; if none exist, the search repeats next frame.
-                if (curLevel == 2 || first.GetComponent<LimpichController>() == null || first.GetComponent<LimpichController>()._isDead)
+                LimpichController firstScript = first.GetComponent<LimpichController>();
+                if (curLevel == 2 || firstScript == null || firstScript._isDead)
                 {
-                    if (first.GetComponent<LimpichController>() == null || first.GetComponent<LimpichController>().hasFlyAbility || first.GetComponent<LimpichController>()._isDead)  // нужно ли проводить анализ 
+                    if (firstScript == null || firstScript.hasFlyAbility || firstScript._isDead)  // нужно ли проводить анализ 
                     {
                         first = null;
                         GameObject[] limps = GameObject.FindGameObjectsWithTag("Limpich");

@@ -62,15 +62,22 @@ public class AbilityTests
 		Assert.False(w._isDead);
 	}
 
-	[Fact]
-	public void TunnelDigsForwardThroughAWall()
+	/// <summary>Level 1's first walker, given the tunnel in front of the wall.</summary>
+	static LimpichController Tunneller(Session s)
 	{
-		Session s = new Session();
 		s.StartLevel(1);
 		LimpichController w = s.WaitFor("Limpich_0");
 		Session.Place(w, 8.6f, -2.24f);
 		s.Do("wait 0.1");
 		Give(s, "Limpich_0", "skill_3");
+		return w;
+	}
+
+	[Fact]
+	public void TunnelDigsForwardThroughAWall()
+	{
+		Session s = new Session();
+		LimpichController w = Tunneller(s);
 		GameObject wall = LoadTilemaps.Instance.getLevelCell(15, 3);
 		s.WaitUntil(() => w.transform.position.x > 9.5f, 15);
 		Assert.Equal(0f, Alpha(wall, 9.5f, -2.0f));
@@ -81,11 +88,7 @@ public class AbilityTests
 	public void TunnelStopsWhenTheWalkerLosesTheGround()
 	{
 		Session s = new Session();
-		s.StartLevel(1);
-		LimpichController w = s.WaitFor("Limpich_0");
-		Session.Place(w, 8.6f, -2.24f);
-		s.Do("wait 0.1");
-		Give(s, "Limpich_0", "skill_3");
+		LimpichController w = Tunneller(s);
 		Animator anim = w.GetComponent<Animator>();
 		s.WaitUntil(() => anim.GetBool("Pick"), 3);
 		// The floor under the walker gives way in the middle of its first swing: the tunnel stops
