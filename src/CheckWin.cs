@@ -77,9 +77,9 @@ public class CheckWin : MonoBehaviour {
 		CancelInvoke("CheckPlayerWin");
         if (googleAnalytics != null) {
             // The event value and timing are elapsed seconds, e.g. 2 minutes 5 seconds gives 125.
-            googleAnalytics.LogEvent("Level","Win", "level_" + LoadTilemaps.Instance._numberLoadLevel,(long)(Timer.Instance._minute * 60 + Timer.Instance._second));
+            googleAnalytics.LogEvent("Level","Win", "level_" + LoadTilemaps.Instance._numberLoadLevel,Timer.Instance._minute * 60 + Timer.Instance._second);
             googleAnalytics.LogTiming("Win",1,"WinCnt","level_" + LoadTilemaps.Instance._numberLoadLevel);
-            googleAnalytics.LogTiming("Win",(long)(Timer.Instance._minute * 60 + Timer.Instance._second),"WinTime","level_" + LoadTilemaps.Instance._numberLoadLevel);
+            googleAnalytics.LogTiming("Win",Timer.Instance._minute * 60 + Timer.Instance._second,"WinTime","level_" + LoadTilemaps.Instance._numberLoadLevel);
             googleAnalytics.DispatchHits();
         }
         else {
@@ -103,11 +103,11 @@ public class CheckWin : MonoBehaviour {
                 "Level",
                 "Lose",
                 "level_" + LoadTilemaps.Instance._numberLoadLevel,
-                (long)(Timer.Instance._minute * 60 + Timer.Instance._second));
+                Timer.Instance._minute * 60 + Timer.Instance._second);
             // Loss timings are logged under the "Win" category too, told apart by their LoseCnt
             // and LoseTime names.
             googleAnalytics.LogTiming("Win", 1, "LoseCnt", "level_" + LoadTilemaps.Instance._numberLoadLevel);
-            googleAnalytics.LogTiming("Win", (long)(Timer.Instance._minute * 60 + Timer.Instance._second), "LoseTime", "level_" + LoadTilemaps.Instance._numberLoadLevel);
+            googleAnalytics.LogTiming("Win", Timer.Instance._minute * 60 + Timer.Instance._second, "LoseTime", "level_" + LoadTilemaps.Instance._numberLoadLevel);
             googleAnalytics.DispatchHits();
         }
         else

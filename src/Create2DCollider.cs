@@ -413,8 +413,8 @@ public class Create2DCollider : MonoBehaviour
                 // Pixel indices become local units at 100 pixels per unit centred on the sprite,
                 // so pixel 0 gives -0.32 and 64 gives 0.32. X and Y are swapped here because the
                 // grid is indexed as [row][column].
-                float yFloat = (-0.32f) + (float)xPos / 100.0f;
-                float xFloat = (-0.32f) + (float)yPos / 100.0f;
+                float yFloat = -0.32f + xPos / 100.0f;
+                float xFloat = -0.32f + yPos / 100.0f;
 
                 optimizedPaths.Add(
                     new Vector2(xFloat, yFloat));

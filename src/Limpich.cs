@@ -70,11 +70,11 @@ public class Limpich : MonoBehaviour
 	{
 		_myTransforme = transform;
 		_rigidbody = rigidbody2D;
-		_frontPoint = transform.Find("frontCheck").transform;
-		_nextFrontPoint = transform.Find("nextFrontCheck").transform;
-		_groundPoint = transform.Find("groundCheck").transform;
-		_nextGroundPoint = transform.Find("nextGroundCheck").transform;
-		_upPoint = transform.Find("upCheck").transform;
+		_frontPoint = transform.Find("frontCheck");
+		_nextFrontPoint = transform.Find("nextFrontCheck");
+		_groundPoint = transform.Find("groundCheck");
+		_nextGroundPoint = transform.Find("nextGroundCheck");
+		_upPoint = transform.Find("upCheck");
 		
 		/// selected gameObject
 		this._selectedSprite = transform.Find("selectSprite").gameObject;
@@ -491,7 +491,7 @@ public class Limpich : MonoBehaviour
 	
 	void DeSelectLimpich(Notification notify)
 	{
-		Debug.Log(((UnityEngine.Object)notify.sender).name);
+		Debug.Log(notify.sender.name);
 		this._selectedSprite.SetActive(false);
 	}
 	
@@ -510,11 +510,11 @@ public class Limpich : MonoBehaviour
 	{			
 		// LimpichUseAbility is only posted when the ability changes, so picking the same one twice
 		// is not counted twice.
-		if (this._whotToDo != (AbilityType)((int)notify))
+		if (this._whotToDo != (AbilityType)notify)
 		{
-			NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", (AbilityType)((int)notify));
+			NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", (AbilityType)notify);
 		}
-		this._whotToDo = (AbilityType)((int)notify);
+		this._whotToDo = (AbilityType)notify;
 		this._selectedSprite.SetActive(true);
 	}
 	

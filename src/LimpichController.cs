@@ -171,8 +171,8 @@ public class LimpichController : MonoBehaviour
         float dpi = Screen.dpi;
         if (dpi > 0)
         {
-            Vector3 posInGameScreen = Camera.main.WorldToScreenPoint(_inputCollider.transform.position);
-            Vector3 pos2 = Camera.main.WorldToScreenPoint(_inputCollider.transform.position + new Vector3(0.55f, 0.55f));
+            Vector3 posInGameScreen = Camera.main.WorldToScreenPoint(_inputCollider.position);
+            Vector3 pos2 = Camera.main.WorldToScreenPoint(_inputCollider.position + new Vector3(0.55f, 0.55f));
             Vector3 dif = pos2 - posInGameScreen;
             Vector3 dpiSize = dif;
             Debug.Log("fff:"+ dpiSize);
@@ -184,7 +184,7 @@ public class LimpichController : MonoBehaviour
             {
                 float k = 0.5f / currentScreenSizeInInches;
                 Debug.Log("k:" + k);
-                _inputCollider.transform.localScale = new Vector3(k, k);
+                _inputCollider.localScale = new Vector3(k, k);
             }
         }
 	}
@@ -207,7 +207,7 @@ public class LimpichController : MonoBehaviour
     /// </summary>
     void SetAbility(object notify)
     {
-        AbilityType type = (AbilityType)((int)notify);
+        AbilityType type = (AbilityType)notify;
         if (hasBombAbility)
         {
             return;
@@ -223,7 +223,7 @@ public class LimpichController : MonoBehaviour
                 if(!hasPushAbility)
                 {
                     hasPushAbility = true;
-                    NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", (AbilityType)((int)notify));
+                    NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", type);
                 }
                 return;
             }
@@ -232,7 +232,7 @@ public class LimpichController : MonoBehaviour
                 if(!hasTakeAbility && !hasItem)
                 {
                     hasTakeAbility = true;
-                    NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", (AbilityType)((int)notify));
+                    NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", type);
                 }
                 return;
             }
@@ -263,7 +263,7 @@ public class LimpichController : MonoBehaviour
                         }
                     }
                 }
-                NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", (AbilityType)((int)notify));
+                NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", type);
                 _whotToDo = type;
                 return;
             }
@@ -274,7 +274,7 @@ public class LimpichController : MonoBehaviour
                     isRunningMode = true;
                     limpichMoveSpeed = 2.0f;
                     _animator.speed = 4;
-                    NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", (AbilityType)((int)notify));
+                    NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", type);
                 }
                 _whotToDo = AbilityType.NULL;
                 Select();
@@ -285,7 +285,7 @@ public class LimpichController : MonoBehaviour
                 if(!hasFlyAbility)
                 {
                     hasFlyAbility = true;
-                    NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", (AbilityType)((int)notify));
+                    NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", type);
                 }
                 _whotToDo = AbilityType.NULL;
                 Select();
@@ -296,20 +296,20 @@ public class LimpichController : MonoBehaviour
                 hasBombAbility = true;
                 bombStartTime = BOMB_PERIOD;
                 musicController.playSfx(LimpSoundController.SFX_SOUND.SFX_BOMB_TICK);
-                NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", (AbilityType)((int)notify));
+                NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", type);
                 _whotToDo = AbilityType.NULL;
                 return;
             }
             // если ничего не планируем делать 
-            if ((int)_whotToDo != (int)notify&& !_isWork && !_isDead)
+            if (_whotToDo != type && !_isWork && !_isDead)
             {
                 if (isRunningMode)
                 {
                     return;
                 }
 
-                NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", (AbilityType)((int)notify));
-                _whotToDo = (AbilityType)((int)notify);
+                NotificationCenter.DefaultCenter.PostNotification(this, "LimpichUseAbility", type);
+                _whotToDo = type;
             }
         }
     }
@@ -470,7 +470,7 @@ public class LimpichController : MonoBehaviour
 			// (between swings, on ground); any other active ability holds the walker in place by
 			// returning here.
 			if (_isWork) {//если не копаем и не идет до горизонтали
-				if ((int)_whotToDo == (int)AbilityType.DigForward) {
+				if (_whotToDo == AbilityType.DigForward) {
 					if (!_animator.GetBool ("Pick")) {
 						if (groundCollider || isOnStep) {
 							_rigidbody.velocity = new Vector2 (_myTransforme.localScale.x * limpichMoveSpeed, _rigidbody.velocity.y);
@@ -519,7 +519,7 @@ public class LimpichController : MonoBehaviour
             }
 
             // пришли задачи по добаче 
-            if ((int)_whotToDo == (int)AbilityType.DigForward && !_isWork)
+            if (_whotToDo == AbilityType.DigForward && !_isWork)
             {
                 // если находимся в состоянии 
                 frontCollider = Physics2D.OverlapArea(new Vector2(_frontTransforme.position.x - PICK_DELTA_X, _frontTransforme.position.y + 0.15f),
@@ -724,7 +724,7 @@ public class LimpichController : MonoBehaviour
                 _rigidbody.isKinematic = false;
             }
             // Leaving the ground cancels a forward dig and stops its coroutine.
-            if (_whotToDo != AbilityType.NULL && (int)_whotToDo == (int)AbilityType.DigForward)
+            if (_whotToDo != AbilityType.NULL && _whotToDo == AbilityType.DigForward)
             {
                 _whotToDo = AbilityType.NULL;
                 _isWork = false;
@@ -939,7 +939,7 @@ public class LimpichController : MonoBehaviour
         _rigidbody.isKinematic = true;
         this.renderer.enabled = false;
         _limpDeadAnimation.SetActive(true);
-        if((int)(trapType) == (int)(Trap.TrapType.TRAP_TRAP))
+        if(trapType == Trap.TrapType.TRAP_TRAP)
         {
             _limpDeadAnimation.GetComponent<Animator>().SetBool("IsDrop", true);
         }

@@ -43,8 +43,8 @@ public class LoadTilemaps : MonoBehaviour {
 		// 64-pixel cells, with half a cell of offset so a point anywhere inside a tile maps to
 		// that tile. Y is negated because rows are drawn downward. Example: x = 0.96 gives (0.96 +
 		// 0.32) * 100 / 64 = 2, so column 2.
-		int Col = (int)((float)(x + (float)(_offset / 2f)) * 100f) / 64;
-		int Row = (int)((float)(y - (float)(_offset / 2f)) * 100f) / -64;
+		int Col = (int)((x + _offset / 2f) * 100f) / 64;
+		int Row = (int)((y - _offset / 2f) * 100f) / -64;
 		// The cell array is row-major with Map.width columns. A position outside the map gives an
 		// index outside the array, and empty cells hold null.
 		return curLevelMap[Row * Map.width + Col];
@@ -490,7 +490,7 @@ public class MapInfo
 
 			levelProperty.properties = new int[COUNT_LIMPICH_PROPERTY];
 			levelProperty.propertiesMin = new int[COUNT_LIMPICH_PROPERTY];
-			XmlNodeList XMLProps = ((XmlNode)levelXml.DocumentElement).SelectSingleNode("properties").SelectNodes("property");
+			XmlNodeList XMLProps = levelXml.DocumentElement.SelectSingleNode("properties").SelectNodes("property");
 
 			for(int i = 0; i < XMLProps.Count; ++i) {
 				XmlNode s = XMLProps.Item(i);
@@ -587,7 +587,7 @@ public class MapInfo
 			
 			//tilesets
 			
-			XmlNodeList XMLTilesets = ((XmlNode)levelXml.DocumentElement).SelectNodes("tileset");
+			XmlNodeList XMLTilesets = levelXml.DocumentElement.SelectNodes("tileset");
 			int count = XMLTilesets.Count;
 			XmlNode tileMapNode = null;
 			
@@ -617,7 +617,7 @@ public class MapInfo
 				tileMaps.Add(X);
 			}
 			
-			XmlNodeList XMLLayers = ((XmlNode)levelXml.DocumentElement).SelectNodes("layer");
+			XmlNodeList XMLLayers = levelXml.DocumentElement.SelectNodes("layer");
 			int count1 = XMLLayers.Count;
 			
 			tileMapNode = null;

@@ -370,35 +370,35 @@ public class LoadTilemaps2 : MonoBehaviour {
 						// LIMPICH_PROPERTY says.
 						Spawner.Instance.MaxCountInstance = _levelData.limpichInLevel;
 						
-						GameObject animEnter = Instantiate( (GameObject)Resources.Load ("Prefabs/Objects/Enter")) as GameObject;
+						GameObject animEnter = Instantiate( Resources.Load ("Prefabs/Objects/Enter")) as GameObject;
 						animEnter.transform.position = new Vector3( _startDrawPosition.x + _offset * wi, _startDrawPosition.y - _offset * hei + 0.261f, 0); 
 					}
 					else if( processID == Portal )
 					{
-						GameObject animExit = Instantiate( (GameObject)Resources.Load ("Prefabs/Objects/Exit")) as GameObject;
+						GameObject animExit = Instantiate( Resources.Load ("Prefabs/Objects/Exit")) as GameObject;
 						animExit.transform.position = new Vector3( _startDrawPosition.x + _offset * wi -0.251f , _startDrawPosition.y - _offset * hei + 0.128f, 0); // !! 0.128f - высота
 					}
 					else if( processID == Sq )
 					{
-						GameObject belka = Instantiate( (GameObject)Resources.Load ("Prefabs/Objects/Belka")) as GameObject;
+						GameObject belka = Instantiate( Resources.Load ("Prefabs/Objects/Belka")) as GameObject;
 						belka.name = "Belka";
 						belka.tag = "Belka";
 						belka.transform.position = new Vector3( _startDrawPosition.x + _offset * wi, _startDrawPosition.y - _offset * hei, 0); 
 					}
 					else if( processID == Trap)
 					{
-						GameObject trap = Instantiate( (GameObject)Resources.Load ("Prefabs/Objects/Trap")) as GameObject;
+						GameObject trap = Instantiate( Resources.Load ("Prefabs/Objects/Trap")) as GameObject;
 						trap.transform.position = new Vector3( _startDrawPosition.x + _offset * wi, _startDrawPosition.y - _offset * hei, 0); 
 					}
 					else if( processID == TRIGER10_ID_OLD )
 					{
-						GameObject Switch_St = Instantiate( (GameObject)Resources.Load ("Prefabs/Objects/Switch")) as GameObject;
+						GameObject Switch_St = Instantiate( Resources.Load ("Prefabs/Objects/Switch")) as GameObject;
 						Switch_St.transform.position = new Vector3( _startDrawPosition.x + _offset * wi, _startDrawPosition.y - _offset * hei, 0); 
 						Switch_St.GetComponent<Swith>().Id = 0;
 					}
 					else if( processID == Door)
 					{
-						GameObject doorHome = Instantiate( (GameObject)Resources.Load ("Prefabs/Objects/Door")) as GameObject;
+						GameObject doorHome = Instantiate( Resources.Load ("Prefabs/Objects/Door")) as GameObject;
 						doorHome.transform.position = new Vector3( _startDrawPosition.x + _offset * wi, _startDrawPosition.y - _offset * hei, 0);
 					}
 				}

@@ -68,7 +68,7 @@ public class Squirrel : MonoBehaviour {
                
 			// Free-fall time from t = sqrt(s/9.8) plus a per-type animation delay; e.g. s = 3.92
 			// gives t = 0.63, plus 0.4 for Shiska is 1.03.
-			float s = Mathf.Abs (hit.point.y - instantiatePosition.transform.position.y);
+			float s = Mathf.Abs (hit.point.y - instantiatePosition.position.y);
 			float t = Mathf.Sqrt(s/9.8f);
 			float animTime = 0;
 			if(this.shishkaType == BelkaType.Shiska)

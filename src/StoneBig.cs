@@ -18,7 +18,7 @@ public class StoneBig : MonoBehaviour
 
 		//	Обрезывает углы
 
-			PolygonCollider2D pol = base.gameObject.GetComponent<PolygonCollider2D>();
+			PolygonCollider2D pol = gameObject.GetComponent<PolygonCollider2D>();
 			
 			// One octagonal path: a 0.5 square with 0.06 cut off each corner so the stone slides
 			// over edges.
@@ -59,7 +59,7 @@ public class StoneBig : MonoBehaviour
 	void OnTriggerEnter2D(Collider2D other)
 	{
 		// Only a resting, kinematic stone can be picked up for pushing.
-		if(base.rigidbody2D.isKinematic == false) return;
+		if(rigidbody2D.isKinematic == false) return;
 
 		if(other.gameObject.CompareTag("Limpich"))
 		{
@@ -77,9 +77,9 @@ public class StoneBig : MonoBehaviour
 			{
 				limpOwner = limp;
 				
-				base.rigidbody2D.isKinematic = false;
+				rigidbody2D.isKinematic = false;
 				// Light while pushed; stopPushing sets 1000 so others cannot shove it.
-				base.rigidbody2D.mass = 1;
+				rigidbody2D.mass = 1;
 			}
 		}
 	}
@@ -87,13 +87,13 @@ public class StoneBig : MonoBehaviour
 	public void FixedUpdate()
 	{
 		// Once released and nearly still, it becomes kinematic again and can be pushed anew.
-		if(base.rigidbody2D.isKinematic == false && limpOwner == null)
+		if(rigidbody2D.isKinematic == false && limpOwner == null)
 		{
-			if(Mathf.Abs(base.rigidbody2D.velocity.x) <= 0.01f)
+			if(Mathf.Abs(rigidbody2D.velocity.x) <= 0.01f)
 			{
-				if(Mathf.Abs(base.rigidbody2D.velocity.y) <= 0.01f)
+				if(Mathf.Abs(rigidbody2D.velocity.y) <= 0.01f)
 				{
-					base.rigidbody2D.isKinematic = true;
+					rigidbody2D.isKinematic = true;
 				}
 			}
 		}
@@ -103,12 +103,12 @@ public class StoneBig : MonoBehaviour
 	{
 		trapOwner = _trapOwner;
 		
-		base.renderer.enabled = false;
-		base.rigidbody2D.isKinematic = true;
+		renderer.enabled = false;
+		rigidbody2D.isKinematic = true;
 		
 		// Colliders go before the drop animation so walkers pass through it.
-		Destroy(base.gameObject.collider2D);
-		Destroy(base.gameObject.GetComponent<PolygonCollider2D>());
+		Destroy(gameObject.collider2D);
+		Destroy(gameObject.GetComponent<PolygonCollider2D>());
 	
 		_bigStoneAnimationObj.SetActive(true);
 		
@@ -141,14 +141,14 @@ public class StoneBig : MonoBehaviour
 	{
 		limp.StopPush();
 		
-		base.rigidbody2D.mass = 1000;
+		rigidbody2D.mass = 1000;
 		
 		limpOwner = null;
 	}
 	
 	void OnTriggerExit2D(Collider2D other)
 	{
-		if(base.rigidbody2D.isKinematic == true) return;
+		if(rigidbody2D.isKinematic == true) return;
 	
 		if(other.gameObject.CompareTag("Limpich"))
 		{

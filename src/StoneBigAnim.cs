@@ -5,7 +5,7 @@ public class StoneBigAnim : MonoBehaviour {
 public 	void AnimFinished()
 {
 		// Must be a direct child of the StoneBig object.
-		StoneBig owner =  base.gameObject.transform.parent.gameObject.GetComponent<StoneBig>();
+		StoneBig owner =  transform.parent.gameObject.GetComponent<StoneBig>();
 		owner.DropFinished();
 }
 }

@@ -74,7 +74,7 @@ public class TutorialController : MonoBehaviour {
 	
 	GameObject createArrow(GameObject parent, int order)
 	{
-		GameObject arrowPref = Instantiate((GameObject)Resources.Load("Prefabs/Objects/tutorial_arrow2")) as GameObject;
+		GameObject arrowPref = Instantiate(Resources.Load("Prefabs/Objects/tutorial_arrow2")) as GameObject;
 		arrowPref.GetComponent<SpriteRenderer>().sortingOrder = order;
 		GameObject parentObj = new GameObject();
 		arrowPref.transform.parent = parentObj.transform;
@@ -183,7 +183,7 @@ public class TutorialController : MonoBehaviour {
 	/// <param name="notifi">Notifi.</param>
 	private void SetAbilityToManager(Notification notifi)
 	{
-		AbilityType type = (AbilityType)((int)notifi.data);
+		AbilityType type = (AbilityType)notifi.data;
 		if (curLevel == 0 && curStage == 1 && (type == AbilityType.DigDown))
 		{
 			NextTutorialStage();
@@ -281,7 +281,7 @@ public class TutorialController : MonoBehaviour {
                     _arrow.layer = LayerMask.NameToLayer("GUI");
                     setArrow(_arrow);
 
-                    GameObject colorIcon = Instantiate((GameObject)Resources.Load("Prefabs/Objects/TutSelector")) as GameObject;
+                    GameObject colorIcon = Instantiate(Resources.Load("Prefabs/Objects/TutSelector")) as GameObject;
                     colorIcon.transform.localPosition = new Vector3(5.8f, -1.2f, 0f);
                     coloredSprites.Add(colorIcon.GetComponent<SpriteRenderer>());
                 }
@@ -297,7 +297,7 @@ public class TutorialController : MonoBehaviour {
                 if (stage == 1)
                 {
                     bNeedCatchLimpich = true;
-                    GameObject colorIcon = Instantiate((GameObject)Resources.Load("Prefabs/Objects/TutSelector")) as GameObject;
+                    GameObject colorIcon = Instantiate(Resources.Load("Prefabs/Objects/TutSelector")) as GameObject;
                     colorIcon.transform.localPosition = new Vector3(2.6f, -1.85f, 0f);
                     colorIcon.transform.localScale = new Vector3(0.6f, 1f);
                     coloredSprites.Add(colorIcon.GetComponent<SpriteRenderer>());
