@@ -256,7 +256,6 @@ public class Create2DCollider : MonoBehaviour
                 }
                 else if (IsEmpty(goingX, probY, colorMas, n) == false)
                 {
-                    goingX = goingX;
                     goingY = probY;
                     isEmptyMort = true;
                 }
@@ -275,7 +274,6 @@ public class Create2DCollider : MonoBehaviour
                 else if (IsEmpty(probX, goingY, colorMas, n) == false)
                 {
                     goingX = probX;
-                    goingY = goingY;
                     isEmptyMort = true;
                 }
             }
@@ -292,7 +290,6 @@ public class Create2DCollider : MonoBehaviour
                 }
                 else if (IsEmpty(goingX, probY, colorMas, n) == false)
                 {
-                    goingX = goingX;
                     goingY = probY;
                     isEmptyMort = true;
                 }
@@ -311,7 +308,6 @@ public class Create2DCollider : MonoBehaviour
                 else if (IsEmpty(probX, goingY, colorMas, n) == false)
                 {
                     goingX = probX;
-                    goingY = goingY;
                     isEmptyMort = true;
                 }
             }

@@ -39,10 +39,10 @@ public class CreateSpritePrefabsFromSpriteMap : MonoBehaviour {
 				TextAsset levelXmlT = null;
 				
 				try{
-					levelXmlT = (TextAsset)Resources.Load (string.Format ("Levels/level{0}",numberLoadLevel.ToString()));
+					levelXmlT = (TextAsset)Resources.Load (string.Format ("Levels/level{0}",numberLoadLevel));
 				}catch
 				{
-					Debug.Log("Cant load level to path " + string.Format("Levels/level{0}",numberLoadLevel.ToString()));
+					Debug.Log("Cant load level to path " + string.Format("Levels/level{0}",numberLoadLevel));
 				}
 				
 				
@@ -151,7 +151,7 @@ public class CreateSpritePrefabsFromSpriteMap : MonoBehaviour {
 											
 											GameObject groundOb = new GameObject("sprite" + gidNumberForSprite.ToString());
 											
-											Sprite sa =  Resources.Load<Sprite>(loadFolder +"/"+string.Format(groundOb.name));
+											Sprite sa =  Resources.Load<Sprite>(loadFolder +"/"+groundOb.name);
 											groundOb.AddComponent<SpriteRenderer>().sprite = sa;
 											groundOb.AddComponent<DestroyBlock>();
 											

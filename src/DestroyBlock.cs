@@ -13,7 +13,7 @@ public class DestroyBlock : MonoBehaviour
 	void DigSphere(System.Object value)
 	{
         DigOptions o = (DigOptions)value;
-		Collider2D [] cols = Physics2D.OverlapCircleAll(o.position, 1.0f*(o.radius.x/100.0f), 1 << LayerMask.NameToLayer("Ground"));
+		Collider2D [] cols = Physics2D.OverlapCircleAll(o.position, o.radius.x/100.0f, 1 << LayerMask.NameToLayer("Ground"));
 	    if (o.typeOfAbility == AbilityType.DigDown)
 	    {
 	        for (int i = 0; i < cols.Length; i++)
@@ -55,13 +55,12 @@ public class DestroyBlock : MonoBehaviour
 		radius = o.radius;
 		float pow1 = radius.x*radius.x;
 		float pow2 = radius.y * radius.y;		
-		float d1 = radius.x;
 		float d2 = radius.y;
         // Converts the hit point to pixels within the tile. The tile is 64 px at 100 px/unit and
         // centred, so its corner lies 0.32 units from the centre. A hit 0.10 units left of the
         // centre gives Xc = 22.
-        int Yc = (int)System.Math.Round((o.position.y - ((transform.position.y - 0.32f))) * 100);
-		int Xc = (int) System.Math.Round((o.position.x - ((transform.position.x - 0.32f))) * 100);
+        int Yc = (int)System.Math.Round((o.position.y - (transform.position.y - 0.32f)) * 100);
+		int Xc = (int) System.Math.Round((o.position.x - (transform.position.x - 0.32f)) * 100);
 		SpriteRenderer mySpr = gameObject.GetComponent<SpriteRenderer>();
 		if(mySpr.sprite == null) return;
 		// Indexed as y*64+x, so the texture must be readable and 64x64.
@@ -71,7 +70,7 @@ public class DestroyBlock : MonoBehaviour
         if (o.typeOfAbility == AbilityType.Pick)
         {
             int i;
-            int xc2 = (int) ((o.lPosX - ((transform.position.x - 0.32f))) * 100);
+            int xc2 = (int) ((o.lPosX - (transform.position.x - 0.32f)) * 100);
             bool ccR = false;
             int dir = o.direction;
             
@@ -98,13 +97,13 @@ public class DestroyBlock : MonoBehaviour
 					if (fx2 < 0)
 					{
 						fx2 -= 7;
-                        if ((fx2) * (fx2) + (fy) * (fy) <= pow2 && System.Math.Abs(fy) <= radius.y)
+                        if (fx2 * fx2 + fy * fy <= pow2 && System.Math.Abs(fy) <= radius.y)
                         {
                             ccR = true;
                         }
                     }
 					
-                    if (ccR==true)
+                    if (ccR)
                     {
                         masCol[i + x] = new Color(0, 0, 0, 0);
                     }

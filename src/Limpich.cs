@@ -298,10 +298,8 @@ public class Limpich : MonoBehaviour
 			_boxCol.enabled = false;
 			_anim.SetBool("isGround", false);
 			_anim.SetBool("Idle", true);
-			Vector2 temp = _rigidbody.velocity;
 			// Horizontal speed is cleared in the air; the vertical speed is kept.
-			temp.Set(0f, _rigidbody.velocity.y);
-			_rigidbody.velocity = temp;
+			_rigidbody.velocity = new Vector2(0f, _rigidbody.velocity.y);
 		}
 		
 		// A fall faster than 5.5 units per second downward marks the creature dead; Dead runs on

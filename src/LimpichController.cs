@@ -136,13 +136,13 @@ public class LimpichController : MonoBehaviour
         _inputTaggedCollider = _myTransforme.FindChild("InputTaggedController");
         _limpDeadAnimation = _myTransforme.FindChild("LimpDeadAnimation").gameObject;
 		try{
-			int a = LoadTilemaps.Instance.Map.width;
-			int b = LoadTilemaps.Instance.Map.height;
+			int mapWidth = LoadTilemaps.Instance.Map.width;
+			int mapHeight = LoadTilemaps.Instance.Map.height;
 			// Map bounds extend half a tile (0.32) past the first row and column, and are 0.64
 			// units per tile otherwise. If the map is not available, the bounds stay at zero.
 			border.minX = -0.32f;
-			border.maxX = 0.64f*a;
-			border.minY = - 0.64f*b;
+			border.maxX = 0.64f*mapWidth;
+			border.minY = - 0.64f*mapHeight;
 			border.maxY = 0.32f;
 		}catch{}
 		
@@ -173,8 +173,7 @@ public class LimpichController : MonoBehaviour
         {
             Vector3 posInGameScreen = Camera.main.WorldToScreenPoint(_inputCollider.position);
             Vector3 pos2 = Camera.main.WorldToScreenPoint(_inputCollider.position + new Vector3(0.55f, 0.55f));
-            Vector3 dif = pos2 - posInGameScreen;
-            Vector3 dpiSize = dif;
+            Vector3 dpiSize = pos2 - posInGameScreen;
             Debug.Log("fff:"+ dpiSize);
             float devCurrentSizeInPx = dpiSize.x;
             Debug.Log("sizePix:" + devCurrentSizeInPx);
@@ -422,11 +421,10 @@ public class LimpichController : MonoBehaviour
                 }
             }
 		} else {
-			BoxCollider2D bcx = _wallColliderTransforme.gameObject.GetComponent<BoxCollider2D>();
-			float d;
-			if((d=bcx.size.x)<0.28f){
-				_wallColliderTransforme.gameObject.GetComponent<BoxCollider2D>().size =
-					new Vector2(	d+0.01f,
+			BoxCollider2D wallCollider = _wallColliderTransforme.gameObject.GetComponent<BoxCollider2D>();
+			if(wallCollider.size.x<0.28f){
+				wallCollider.size =
+					new Vector2(	wallCollider.size.x+0.01f,
 					              	0.42f);
 			}
 				
@@ -449,8 +447,7 @@ public class LimpichController : MonoBehaviour
                     if (dy < 0.1f )
                     {
                         Step step = s.GetComponent<Step>();
-                        bool isLimpOnStep = (step.checkMe(this));
-                        isOnStep |= isLimpOnStep;
+                        isOnStep |= step.checkMe(this);
                         
                     }
 
@@ -524,7 +521,7 @@ public class LimpichController : MonoBehaviour
                 // если находимся в состоянии 
                 frontCollider = Physics2D.OverlapArea(new Vector2(_frontTransforme.position.x - PICK_DELTA_X, _frontTransforme.position.y + 0.15f),
                                              new Vector2(_frontTransforme.position.x + PICK_DELTA_X, _frontTransforme.position.y - 0.15f),
-                                             1 << LayerMask.NameToLayer("Ground"));
+                                             GROUND_LAYER);
                 Debug.Log("DigForward:" + frontCollider+";"+_pickIsNow);
                 if ((frontCollider) && !_pickIsNow)
                 {
@@ -1461,7 +1458,6 @@ public class LimpichController : MonoBehaviour
                 _rigidbody.isKinematic = false;
             }
 
-            float ddy = 0f;
             // Truncates the front probe height to 0.01 units and raises it by 0.06. Example: y =
             // -1.237 gives -1.23 + 0.06 = -1.17.
             float pickNewY = (int)(_frontTransforme.position.y * 100)/100f + 0.06f;
@@ -1490,7 +1486,7 @@ public class LimpichController : MonoBehaviour
                            AbilityType.DigForward, 
                            (int)_myTransforme.localScale.x,
                            _myTransforme.position.x,
-                           pickNewY+ddy
+                           pickNewY
                            )
                            );
             // смотрим на слеующую точку может мы слишком близко подошли к стене

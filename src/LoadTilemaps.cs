@@ -195,7 +195,7 @@ public class LoadTilemaps : MonoBehaviour {
 					}
 				
 					try{
-						bgPrefab = Instantiate(Resources.Load(string.Format("Prefabs/BackGround/bg_level" +_numberLoadLevel)), new Vector3(0 - _offset/2.0f,_offset/2.0f, 0), Quaternion.identity) as GameObject;
+						bgPrefab = Instantiate(Resources.Load("Prefabs/BackGround/bg_level" +_numberLoadLevel), new Vector3(0 - _offset/2.0f,_offset/2.0f, 0), Quaternion.identity) as GameObject;
 					}catch{
 				
 					}
@@ -287,12 +287,6 @@ public class LoadTilemaps : MonoBehaviour {
 					int s = ObjectsLayer.gids[gIter];
 					if (s != 0){
 
-						//Закодированные значение
-						int SPAWN_ID = 17;
-						int PORTAL_ID = 18;
-						int SQ_ID = 20;
-						int TRAP_ID = 19;
-						int DOOR_ID = 161;
 						
 						//Загружаем объект в соответсвии с его значением кодировки в ObjectsLayer из XML
 						if (s == BIG_STONE_ID) {
@@ -573,11 +567,11 @@ public class MapInfo
 			// With the "cheat" preference set, abilities 0-8 each get 30 more uses. Ability 9 is
 			// not changed.
 			if(PlayerPrefs.GetInt("cheat",0)==1){
-				for(int i=0;i<9;i++){
+				for(int i=0;i<COUNT_ABILITY;i++){
 					levelProperty.properties[i]+=30;
 				}
 			}
-			for(int i = 0; i < 9; i++) {
+			for(int i = 0; i < COUNT_ABILITY; i++) {
 				try{
 					// A missing skill_i object is skipped silently.
 					GameObject.Find(string.Format("skill_{0}", i)).GetComponent<Ability>().Count = levelProperty.properties[i];
@@ -594,8 +588,7 @@ public class MapInfo
 			tileMaps = new List<TileMapStruct>(count);
 			for (int i = 0; i < count; i++) {
 				tileMapNode = XMLTilesets[i];
-				TileMapStruct X;
-				X = new TileMapStruct();
+				TileMapStruct X = new TileMapStruct();
 				X.nameLeyer = tileMapNode.Attributes["name"].Value;
 				X.firstGidNumber = Convert.ToInt32(tileMapNode.Attributes["firstgid"].Value);
 				X.spriteWidth = Convert.ToInt32(tileMapNode.Attributes["tilewidth"].Value);
@@ -625,8 +618,7 @@ public class MapInfo
 			mapLayers = new List<MapLayerStruct>();
 			for (int i = 0; i < count1; i++) {
 				tileMapNode = XMLLayers[i];
-				MapLayerStruct X;
-				X = new MapLayerStruct();
+				MapLayerStruct X = new MapLayerStruct();
 				X.name = tileMapNode.Attributes["name"].Value;
 				X.width = Convert.ToInt32(tileMapNode.Attributes["width"].Value);
 				X.height = Convert.ToInt32(tileMapNode.Attributes["height"].Value);

@@ -304,7 +304,7 @@ public class LoadTilemaps2 : MonoBehaviour {
 		{
 			// Levels without a background prefab make Instantiate throw; the catch lets the level
 			// build without one.
-			Instantiate (Resources.Load(string.Format("Prefabs/BackGround/bg_level"+this._numberLoadLevel)), new Vector3 (-0.41f, 0.35f, 0), Quaternion.identity); 
+			Instantiate (Resources.Load("Prefabs/BackGround/bg_level"+this._numberLoadLevel), new Vector3 (-0.41f, 0.35f, 0), Quaternion.identity); 
 		}
 		catch{}
 		GameObject ground = new GameObject();

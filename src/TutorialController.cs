@@ -188,8 +188,8 @@ public class TutorialController : MonoBehaviour {
 		{
 			NextTutorialStage();
 		}
-		// On the second level, the stage advances when the ability with enum value 0 is chosen.
-		if (curLevel == 1 && curStage == 0 && (((int)type) == 0))
+		// On the second level, the stage advances when the wall ability is chosen.
+		if (curLevel == 1 && curStage == 0 && type == AbilityType.Wall)
 		{
 			NextTutorialStage();
 		}
