@@ -92,22 +92,22 @@ public class Ability : MonoBehaviour
 	
 	private void LimpichUseAbility (Notification notifi) {
 		if(myType == AbilityType.NULL) return;
-		AbilityType an = (AbilityType)notifi.data;
+		AbilityType type = (AbilityType)notifi.data;
 		// Count only drops while positive, so a use never takes it below zero.
-		if(an == myType && Count > 0 ) {
+		if(type == myType && Count > 0 ) {
 			Count--;
 			gameObject.animation.Play();
 		}
 	}
 	
 	private void SetAbilityToManager (Notification notifi) {
-		AbilityType an = (AbilityType)notifi.data;
-		if(an == myType) {
+		AbilityType type = (AbilityType)notifi.data;
+		if(type == myType) {
 			selectedSprite.SetActive(true);
-			if(an == AbilityType.DigDown) {
+			if(type == AbilityType.DigDown) {
 				musicController.playSfx(LimpSoundController.SFX_SOUND.SFX_DIG_ACTIVATE);
 			}
-			if(an == AbilityType.Pick) {
+			if(type == AbilityType.Pick) {
 				musicController.playSfx(LimpSoundController.SFX_SOUND.SFX_PICKE_ACTIVATE);
 			}				
 		} else {

@@ -96,8 +96,8 @@ public class AbilityManager : MonoBehaviour
 	}
 	
 	private void OutOfAbility (Notification notifi) {
-		AbilityType an = (AbilityType) notifi.data;
-		if(an == ActiveAbility) {
+		AbilityType type = (AbilityType) notifi.data;
+		if(type == ActiveAbility) {
 			ActiveAbility = AbilityType.NULL;
 		}
 	}

@@ -226,15 +226,15 @@ public class Create2DCollider : MonoBehaviour
         list.Add(new Vector2(startPX, startPY));
         wasWeHeare[startPX][startPY] = true;
 
-        bool isEmptyMort = false;
-        bool isEmoety = false;
+        bool hasMoved = false;
+        bool isBackAtStart = false;
         int goingX = startPX;
         int goingY = startPY;
         int n = colorMas.Length;
 
         int count = 0;
 
-        while (!isEmoety)
+        while (!isBackAtStart)
         {
             count++;
             if (count > 500)
@@ -252,15 +252,15 @@ public class Create2DCollider : MonoBehaviour
                 {
                     goingX = probX;
                     goingY = probY;
-                    isEmptyMort = true;
+                    hasMoved = true;
                 }
                 else if (IsEmpty(goingX, probY, colorMas, n) == false)
                 {
                     goingY = probY;
-                    isEmptyMort = true;
+                    hasMoved = true;
                 }
             }
-            if (!isEmptyMort && IsEmpty(goingX, goingY + stepInPixels, colorMas, n))
+            if (!hasMoved && IsEmpty(goingX, goingY + stepInPixels, colorMas, n))
             {
                 int probX = goingX + stepInPixels;
                 int probY = goingY + stepInPixels;
@@ -269,15 +269,15 @@ public class Create2DCollider : MonoBehaviour
                 {
                     goingX = probX;
                     goingY = probY;
-                    isEmptyMort = true;
+                    hasMoved = true;
                 }
                 else if (IsEmpty(probX, goingY, colorMas, n) == false)
                 {
                     goingX = probX;
-                    isEmptyMort = true;
+                    hasMoved = true;
                 }
             }
-            if (!isEmptyMort && IsEmpty(goingX + stepInPixels, goingY, colorMas, n))
+            if (!hasMoved && IsEmpty(goingX + stepInPixels, goingY, colorMas, n))
             {
                 int probX = goingX + stepInPixels;
                 int probY = goingY - stepInPixels;
@@ -286,15 +286,15 @@ public class Create2DCollider : MonoBehaviour
                 {
                     goingX = probX;
                     goingY = probY;
-                    isEmptyMort = true;
+                    hasMoved = true;
                 }
                 else if (IsEmpty(goingX, probY, colorMas, n) == false)
                 {
                     goingY = probY;
-                    isEmptyMort = true;
+                    hasMoved = true;
                 }
             }
-            if (!isEmptyMort && IsEmpty(goingX, goingY - stepInPixels, colorMas, n))
+            if (!hasMoved && IsEmpty(goingX, goingY - stepInPixels, colorMas, n))
             {
                 int probX = goingX - stepInPixels;
                 int probY = goingY - stepInPixels;
@@ -303,12 +303,12 @@ public class Create2DCollider : MonoBehaviour
                 {
                     goingX = probX;
                     goingY = probY;
-                    isEmptyMort = true;
+                    hasMoved = true;
                 }
                 else if (IsEmpty(probX, goingY, colorMas, n) == false)
                 {
                     goingX = probX;
-                    isEmptyMort = true;
+                    hasMoved = true;
                 }
             }
 
@@ -320,9 +320,9 @@ public class Create2DCollider : MonoBehaviour
             wasWeHeare[goingX][goingY] = true;
             if (startPX == goingX && startPY == goingY)
             {
-                isEmoety = true;
+                isBackAtStart = true;
             }
-            isEmptyMort = false;
+            hasMoved = false;
         }
 
         foreach (var item in list)

@@ -101,19 +101,19 @@ public class CreateSpritePrefabsFromSpriteMap : MonoBehaviour {
 					
 					// Whole tiles only; e.g. a 200-wide sheet with 64-pixel tiles gives 3 columns
 					// and drops the last 8 pixels.
-					int tilesInOneString  = groundTextureSprite.width / spriteSize;
-					int stringForSprites = groundTextureSprite.height / spriteSize;
+					int tilesInOneRow  = groundTextureSprite.width / spriteSize;
+					int rowsOfTiles = groundTextureSprite.height / spriteSize;
 					
-					List<GameObject> objects = new List<GameObject>(tilesInOneString * stringForSprites);
+					List<GameObject> objects = new List<GameObject>(tilesInOneRow * rowsOfTiles);
 					
 					switch(create)
 					{
 						case WhatToDo.CreateSprites:
 							// Starts from the top row because texture y grows upward while tile
 							// ids grow downward from firstgid.
-							for(int y = stringForSprites - 1; y >= 0; y--)
+							for(int y = rowsOfTiles - 1; y >= 0; y--)
 							{
-								for(int x = 0; x < tilesInOneString; x++)
+								for(int x = 0; x < tilesInOneRow; x++)
 								{
 									
 									
@@ -140,9 +140,9 @@ public class CreateSpritePrefabsFromSpriteMap : MonoBehaviour {
 						
 						case WhatToDo.CreatePrefabs:
 								int progr = 0;
-								for(int y = stringForSprites - 1; y >= 0; y--)
+								for(int y = rowsOfTiles - 1; y >= 0; y--)
 								{
-									for(int x = 0; x < tilesInOneString; x++)
+									for(int x = 0; x < tilesInOneRow; x++)
 									{
 										// A prefab needs its sprite file first, so CreateSprites
 										// has to run before CreatePrefabs.
@@ -151,23 +151,23 @@ public class CreateSpritePrefabsFromSpriteMap : MonoBehaviour {
 											
 											GameObject groundOb = new GameObject("sprite" + gidNumberForSprite.ToString());
 											
-											Sprite sa =  Resources.Load<Sprite>(loadFolder +"/"+groundOb.name);
-											groundOb.AddComponent<SpriteRenderer>().sprite = sa;
+											Sprite tileSprite =  Resources.Load<Sprite>(loadFolder +"/"+groundOb.name);
+											groundOb.AddComponent<SpriteRenderer>().sprite = tileSprite;
 											groundOb.AddComponent<DestroyBlock>();
 											
 											
-											Create2DCollider ccc = groundOb.AddComponent<Create2DCollider>();
+											Create2DCollider colliderBaker = groundOb.AddComponent<Create2DCollider>();
 											if(this.GenerateStandartCollider)
 											{
-												ccc.isBake = false;
+												colliderBaker.isBake = false;
 												groundOb.AddComponent<PolygonCollider2D>();
 											}
 											else
 											{
-												ccc.isBake = true;
+												colliderBaker.isBake = true;
 												// Busy-waits on the same thread until the collider
 												// reports the bake done.
-												while(ccc.isCompliteBake == false)
+												while(colliderBaker.isCompliteBake == false)
 												{}
 											}
 											

@@ -117,8 +117,8 @@ public class DestroyBlock : MonoBehaviour
                 for (int x = 0; x < 64; x++)
                 {
                     // Disc of radius.x px around (Xc, Yc); radius.y is not used here.
-                    float fx = y-Yc;
-					float fy = x-Xc;
+                    float fy = y-Yc;
+					float fx = x-Xc;
 					if(fx*fx + fy*fy <= pow1)
 					{
 						masCol[(y * 64) + x] = new Color(0, 0, 0, 0);

@@ -49,9 +49,9 @@ public class GUI_window_levels : MonoBehaviour {
 		// Once the menu has been started more than 8 times the level tutorial is hidden;
 		// StartCount is raised in GUI_window_main.Start.
 		if(PlayerPrefs.GetInt("StartCount",0)>8){
-			GameObject mono = GameObject.Find("level_tutorial_root");
-			if(mono!=null){
-				mono.SetActive(false);
+			GameObject tutorialRoot = GameObject.Find("level_tutorial_root");
+			if(tutorialRoot!=null){
+				tutorialRoot.SetActive(false);
 			}
 			
 		}
@@ -75,10 +75,10 @@ public class GUI_window_levels : MonoBehaviour {
 
 			if(Button_unlock.gameObject==null)
 				return;
-			UIImageButton mono1 = Button_unlock.gameObject.GetComponent<UIImageButton>();
+			UIImageButton unlockButton = Button_unlock.gameObject.GetComponent<UIImageButton>();
 			
-			if(mono1!=null){
-				mono1.isEnabled=false;
+			if(unlockButton!=null){
+				unlockButton.isEnabled=false;
 			}
 		}
 	}
@@ -102,18 +102,18 @@ public class GUI_window_levels : MonoBehaviour {
 		tmp.transform.localPosition = Vector3.zero;
 		tmp.transform.localScale = Vector3.one;
 	
-		SelectLevelButton mono = tmp.GetComponent<SelectLevelButton>();
-		mono.SetLevelNumber = level; 
+		SelectLevelButton levelButton = tmp.GetComponent<SelectLevelButton>();
+		levelButton.SetLevelNumber = level; 
 
 		// Single-digit levels get a leading zero, for example "Level_Button_07", so the names sort
 		// in level order.
 		if(level < 10)
-			mono.name = string.Format("Level_Button_0{0}",level);
+			levelButton.name = string.Format("Level_Button_0{0}",level);
 		else
-			mono.name = string.Format("Level_Button_{0}",level);
+			levelButton.name = string.Format("Level_Button_{0}",level);
 
-		mono.isLevelLocked = isLock;
-		mono.LevelStars = countStars;
+		levelButton.isLevelLocked = isLock;
+		levelButton.LevelStars = countStars;
 		return tmp;
 	}
 
@@ -122,9 +122,9 @@ public class GUI_window_levels : MonoBehaviour {
 	/// </summary>
 	void UpDateButtonInfo(GameData gameData){
 		for (int i = 0; i < _levelsButton.Count; i++) {
-			SelectLevelButton mono = _levelsButton[i].GetComponent<SelectLevelButton>();
-			mono.isLevelLocked = gameData.unLockedLevel[i];
-			mono.LevelStars = gameData.countStarsInLevel[i];
+			SelectLevelButton levelButton = _levelsButton[i].GetComponent<SelectLevelButton>();
+			levelButton.isLevelLocked = gameData.unLockedLevel[i];
+			levelButton.LevelStars = gameData.countStarsInLevel[i];
 		}
 
 	}

@@ -70,9 +70,9 @@ public class GUI_window_settings : MonoBehaviour
 				PlayerPrefs.SetInt("first",1);
 				
 				if(PlayerPrefs.GetInt("StartCount",0)>8){
-			GameObject mono = GameObject.Find("settings_tutorial_root");
-			if(mono!=null){
-				mono.SetActive(false);
+			GameObject tutorialRoot = GameObject.Find("settings_tutorial_root");
+			if(tutorialRoot!=null){
+				tutorialRoot.SetActive(false);
 			}
 			
 		}
@@ -84,10 +84,10 @@ public class GUI_window_settings : MonoBehaviour
 		/// </summary>
 		public void updateAdvState(){
 			if(PlayerPrefs.GetInt("adv",1)==0){
-				UIImageButton mono = Adv_button.gameObject.GetComponent<UIImageButton>();
+				UIImageButton advButton = Adv_button.gameObject.GetComponent<UIImageButton>();
 
-				if(mono!=null){
-					mono.isEnabled=false;
+				if(advButton!=null){
+					advButton.isEnabled=false;
 				}
 			}
 		}

@@ -100,9 +100,9 @@ public class GameDataManager : MonoBehaviour {
 		// Buttons exist only in scene 0, the level menu; the data is saved in every scene.
 		if (Application.loadedLevel == 0) {
 			for (int i = 0; i < countLevels; i++) {
-				var _ss = listOfLevelsButtonsGo [i].GetComponent<SelectLevelButton>();
-				_ss.isLevelLocked = unLockedLevel[i];
-				_ss.LevelStars = countStarsInLevel[i];
+				var levelButton = listOfLevelsButtonsGo [i].GetComponent<SelectLevelButton>();
+				levelButton.isLevelLocked = unLockedLevel[i];
+				levelButton.LevelStars = countStarsInLevel[i];
 			}
 		}
 

@@ -39,8 +39,8 @@ public class LimpichController : MonoBehaviour
     public AbilityType _whotToDo = AbilityType.NULL;
     private int GROUND_LAYER;
     private int OBJECT_LAYER;
-    private float delta5X = 0;
-    private int delta5Count = 0;
+    private float deltaCheckX = 0;
+    private int deltaCheckCount = 0;
     private Collider2D groundCollider;
     private Collider2D frontCollider;
 
@@ -597,16 +597,16 @@ public class LimpichController : MonoBehaviour
                 }
                 else
                 {
-                    delta5Count ++;
-                    if(delta5Count == 7)
+                    deltaCheckCount ++;
+                    if(deltaCheckCount == 7)
                     {
-                        float dx5 = Mathf.Abs(_myTransforme.position.x - delta5X);
-                        if (dx5 < 0.02f && dy < 0.0007f)
+                        float dxCheck = Mathf.Abs(_myTransforme.position.x - deltaCheckX);
+                        if (dxCheck < 0.02f && dy < 0.0007f)
                         {
                             this.FlipNow();
                         }
-                        delta5Count = 0;
-                        delta5X = _myTransforme.position.x;
+                        deltaCheckCount = 0;
+                        deltaCheckX = _myTransforme.position.x;
                     }
                 }
                 this.deltaPosPrev = dx;
@@ -900,8 +900,8 @@ public class LimpichController : MonoBehaviour
             }
         }
 
-        this.delta5Count = 0;
-        this.delta5X = this._myTransforme.position.x;
+        this.deltaCheckCount = 0;
+        this.deltaCheckX = this._myTransforme.position.x;
     }
 
     public void Die()

@@ -611,12 +611,12 @@ public class MapInfo
 			}
 			
 			XmlNodeList XMLLayers = levelXml.DocumentElement.SelectNodes("layer");
-			int count1 = XMLLayers.Count;
+			int layerCount = XMLLayers.Count;
 			
 			tileMapNode = null;
 			
 			mapLayers = new List<MapLayerStruct>();
-			for (int i = 0; i < count1; i++) {
+			for (int i = 0; i < layerCount; i++) {
 				tileMapNode = XMLLayers[i];
 				MapLayerStruct X = new MapLayerStruct();
 				X.name = tileMapNode.Attributes["name"].Value;

@@ -252,11 +252,11 @@ public class LoadTilemaps2 : MonoBehaviour {
 		sequenceOfSprites.Clear();
 		// For levels 4 to 17 the terrain gids are shifted down by GROUND_ID, so 257 becomes 0, 258
 		// becomes 1 and so on; the bound reuses PORTAL_ID_NEW (18) as a level number.
-		int Shmift=0;  // способ 2
+		int shift=0;  // способ 2
 		// в карте еще не в конце, идут кубики - в новую нумерацию их ID изменились - решение - смещение id
 		if ((Convert.ToInt32(this._numberLoadLevel) > 3) && (Convert.ToInt32(this._numberLoadLevel) < PORTAL_ID_NEW))
 		{
-			Shmift = GROUND_ID;
+			shift = GROUND_ID;
 		}		
 		
 		for( int Y=0 ; Y < _tilemapHeight ; Y++)
@@ -267,7 +267,7 @@ public class LoadTilemaps2 : MonoBehaviour {
 				if( _layers[0].gids[Y,X] != 0)
 				{
 					int id = _layers[0].gids[Y,X];
-					id -= Shmift;
+					id -= shift;
 					if( sequenceOfSprites.Contains(id) == false ){
 						sequenceOfSprites.Add(id);
 					}
@@ -312,10 +312,10 @@ public class LoadTilemaps2 : MonoBehaviour {
 		
 		// Must match the shift in GenerateTilemap, or NumberSprite returns -1 and the prefab
 		// lookup throws.
-		int Shmift=0;
+		int shift=0;
 		if((Convert.ToInt32(this._numberLoadLevel) > 3)  && (Convert.ToInt32(this._numberLoadLevel) < PORTAL_ID_NEW))
 		{
-			Shmift = GROUND_ID;
+			shift = GROUND_ID;
 		}
 		
 		// Создание ландшафта
@@ -327,7 +327,7 @@ public class LoadTilemaps2 : MonoBehaviour {
 				if( processID != 0)  // т.е. в этой точке есть спрайт
 				{
 					
-					processID -= Shmift;
+					processID -= shift;
 					// Columns run toward +x and rows toward -y from _startDrawPosition, so row 0
 					// is drawn at the top.
 					GameObject sprite = Instantiate ( spritePrefabs[NumberSprite(processID)], new Vector3 (_startDrawPosition.x + _offset * wi, _startDrawPosition.y - _offset * hei), Quaternion.identity) as GameObject;

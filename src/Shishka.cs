@@ -65,18 +65,18 @@ public class Shishka : MonoBehaviour
 		if (other.gameObject.tag == "Limpich")
 		{
             //останавливаем белку
-			LimpichController puppy;
+			LimpichController limpichController;
 			// The hero's collider may sit on a child object, so the controller is looked up on the
 			// parent when there is one.
 			if (other.transform.parent)
 			{
-				puppy = other.transform.parent.GetComponent<LimpichController>();
+				limpichController = other.transform.parent.GetComponent<LimpichController>();
 			}
 			else
 			{
-				puppy = other.GetComponent<LimpichController>();
+				limpichController = other.GetComponent<LimpichController>();
 			}
-            puppy.stopMovingX();
+            limpichController.stopMovingX();
 
 			musicController.playSfx(LimpSoundController.SFX_SOUND.SFX_SHISHKA_DROP);
             musicController.playSfx(LimpSoundController.SFX_SOUND.SFX_BELKA_DEAD);
@@ -94,25 +94,25 @@ public class Shishka : MonoBehaviour
 
 					_anim.SetBool("IsBroken", true);
 				}
-				puppy.deadType = "isDeadIce";
+				limpichController.deadType = "isDeadIce";
 			}
 			
 			//ANIMATION FOR ZEUS
 			if (_shishkaType == BelkaType.Zeus)
 			{
-				puppy.deadType = "isDeadZeus";
+				limpichController.deadType = "isDeadZeus";
 			}
 
 			//ANIMATION FOR ELECTRO
 			if (_shishkaType == BelkaType.Electrod)
 			{
-				puppy.deadType = "isDeadElectro";
+				limpichController.deadType = "isDeadElectro";
 			}
 
             //ANIMATION FOR BELKA
             if (_shishkaType == BelkaType.Shiska)
             {
-                puppy.deadType = "IsDeadBelka";
+                limpichController.deadType = "IsDeadBelka";
             }
 			
 			// Dead is sent from the same object the controller was taken from.

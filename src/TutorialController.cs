@@ -224,9 +224,9 @@ public class TutorialController : MonoBehaviour {
         SetupLevel(curLevel, curStage);
 	}
 	
-	void SelectLimpich(Notification notifiO)
+	void SelectLimpich(Notification notifi)
 	{
-		GameObject obj = (GameObject)notifiO.data;
+		GameObject obj = (GameObject)notifi.data;
 		// Stages that wait for a creature to be clicked; the clicked child is walked up to its
 		// root before comparing.
 		if ((curLevel == 0 && curStage == 0) || (curLevel == 1 && curStage == 1) || (curLevel == 2 && curStage > 0))
