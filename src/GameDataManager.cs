@@ -42,9 +42,9 @@ public class GameDataManager : MonoBehaviour {
 		// -1 means the count comes from saved prefs; any other value set on the component is
 		// stored there instead.
 		if (countLevels == -1)
-			countLevels = RALTAVEXPlayerPrefs.GetInt("countLevel");
+			countLevels = PlayerPrefs.GetInt("countLevel");
 		else
-			RALTAVEXPlayerPrefs.SetInt ("countLevel", countLevels);
+			PlayerPrefs.SetInt ("countLevel", countLevels);
 	}
 	
 	private string filepath;
@@ -56,7 +56,7 @@ public class GameDataManager : MonoBehaviour {
 		filepath = Application.persistentDataPath + "/GameData.dat";
 		instance = this;
 		if (countLevels == -1)
-			countLevels = RALTAVEXPlayerPrefs.GetInt("countLevel");
+			countLevels = PlayerPrefs.GetInt("countLevel");
 		listOfLevelsButtonsGo = new List<GameObject>();
 		LoadGameData ();
 		Init ();
