@@ -75,14 +75,14 @@ public class GUI_window_main : MonoBehaviour {
 		Label_score_position.gameObject.SetActive(true);
 	}
 
-	public IEnumerator WaitAndGo2(float seconds ){
+	public IEnumerator WaitAndResumeGroups(float seconds ){
 		yield return new WaitForSeconds(seconds);
 		groups.ChangeStateToAll(false);
 	}
 	
 	/// <summary>
-	/// Resumes the walkers on the next frame through WaitAndGo2(0) and replays the name and score
-	/// intro animations.
+	/// Resumes the walkers on the next frame through WaitAndResumeGroups(0) and replays the name and
+	/// score intro animations.
 	/// </summary>
 	void OnEnable(){
 		groups.enabled=true;
@@ -93,7 +93,7 @@ public class GUI_window_main : MonoBehaviour {
 		Label_score_position.gameObject.SetActive(true);
 		Label_score_position.GetComponent<Animator>().Play("GUI_Score_Drop");
 		Input_name.value = PlayerPrefs.GetString("name","Player Name");
-		StartCoroutine(WaitAndGo2(0));
+		StartCoroutine(WaitAndResumeGroups(0));
 		scoreLabel.text = ""+GameDataManager.Instance.totalScore;
 	}
 	void OnDisable(){
