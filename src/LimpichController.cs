@@ -39,8 +39,8 @@ public class LimpichController : MonoBehaviour
     public AbilityType _whotToDo = AbilityType.NULL;
     private int GROUND_LAYER;
     private int OBJECT_LAYER;
-    private float deltaCheckX = 0;
-    private int deltaCheckCount = 0;
+    private float stuckCheckX = 0;
+    private int stuckCheckCount = 0;
     private Collider2D groundCollider;
     private Collider2D frontCollider;
 
@@ -597,16 +597,16 @@ public class LimpichController : MonoBehaviour
                 }
                 else
                 {
-                    deltaCheckCount ++;
-                    if(deltaCheckCount == 7)
+                    stuckCheckCount ++;
+                    if(stuckCheckCount == 7)
                     {
-                        float dxCheck = Mathf.Abs(_myTransforme.position.x - deltaCheckX);
-                        if (dxCheck < 0.02f && dy < 0.0007f)
+                        float dxSinceCheck = Mathf.Abs(_myTransforme.position.x - stuckCheckX);
+                        if (dxSinceCheck < 0.02f && dy < 0.0007f)
                         {
                             this.FlipNow();
                         }
-                        deltaCheckCount = 0;
-                        deltaCheckX = _myTransforme.position.x;
+                        stuckCheckCount = 0;
+                        stuckCheckX = _myTransforme.position.x;
                     }
                 }
                 this.deltaPosPrev = dx;
@@ -721,7 +721,7 @@ public class LimpichController : MonoBehaviour
                 _rigidbody.isKinematic = false;
             }
             // Leaving the ground cancels a forward dig and stops its coroutine.
-            if (_whotToDo != AbilityType.NULL && _whotToDo == AbilityType.DigForward)
+            if (_whotToDo == AbilityType.DigForward)
             {
                 _whotToDo = AbilityType.NULL;
                 _isWork = false;
@@ -900,8 +900,8 @@ public class LimpichController : MonoBehaviour
             }
         }
 
-        this.deltaCheckCount = 0;
-        this.deltaCheckX = this._myTransforme.position.x;
+        this.stuckCheckCount = 0;
+        this.stuckCheckX = this._myTransforme.position.x;
     }
 
     public void Die()
